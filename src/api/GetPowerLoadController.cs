@@ -1,0 +1,175 @@
+using DataServer;
+using DataServer.api;
+using DataServer.Model;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Web.Http;
+
+namespace MelbeVel.Controllers.api
+{
+    /// <summary>
+    /// Sums the P readings of all cabinets into six buckets, newest first, for the "日", "月" or "年"
+    /// view.
+    /// </summary>
+    public class GetPowerLoadController : ApiController
+    {
+        private DataServer.BLL.electricity_data bll = new DataServer.BLL.electricity_data();
+        private DataServer.BLL.device_info bll_info = new DataServer.BLL.device_info();
+
+        /// <summary>
+        /// 获取负荷用电数据
+        /// 日、月、年
+        /// </summary>
+        /// <returns></returns>
+        public HttpResponseMessage Get(string date = "")
+        {
+            //声明一个接口实体类
+            get_power_load returndata = new get_power_load();
+            try
+            {
+                // An empty or missing date gives code 201; any other value than the three handled
+                // ones gives code 200 with an empty list.
+                if (!string.IsNullOrEmpty(date))
+                {
+                    List<power_loadData> list = new List<power_loadData>();
+
+                    //获取柜体名称
+                    List<device_info> device_Infos = bll_info.GetModelList("");
+
+                    string sdate = "";
+                    string edate = "";
+                    // Readings are fetched only from the current month's set (yyyyMM), so buckets
+                    // reaching into earlier months find no rows there.
+                    string currDate = DateTime.Now.ToString("yyyyMM");
+                    if (date == "日")
+                    {
+                        // The minute value is read and overwritten but never used for the time
+                        // windows.
+                        string minute = DateTime.Now.ToString("mm");
+                        int minutes = 0;
+                        //获取上六个小时的数据
+                        for (int i = 0; i < 6; i++)
+                        {
+                            power_loadData electricity = new power_loadData();
+                            // Bucket i is the hour starting i hours before the current whole hour;
+                            // at 14:37, i = 0 is 14:00 to 15:00 and i = 5 is 09:00 to 10:00.
+                            int num = (i) * 60;
+                            minutes = Convert.ToInt32(minute);
+                            string hour = "";
+                            //输入开始时间和结束时间
+                            electricity.time = DateTime.Now.AddMinutes(-num).ToString("HH:00");
+                            // Truncating to the whole hour before the AddHours steps keeps every
+                            // window aligned on hour boundaries.
+                            hour = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
+                            minute = "31";
+                            //转换日期格式
+                            DateTime date1 = Convert.ToDateTime(hour);
+                            DateTime sdateTime = date1.AddHours(-i);
+                            sdate = sdateTime.ToString();
+                            edate = date1.AddHours(-i + 1).ToString();
+                            decimal num1 = 0;
+                            decimal? daynum = num1;
+                            // The month's data is reloaded for each cabinet in each bucket, so the
+                            // query cost grows with cabinets times six.
+                            foreach (var item in device_Infos)
+                            {
+                                //获取每个时间所有柜体的数据
+                                var electric = bll.GetModelListDate("", currDate).ToList()
+                                    .Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdateTime && x.EntireTime < Convert.ToDateTime(edate)).ToList();
+                                foreach (var item1 in electric)
+                                {
+                                    // A null P makes daynum null, and it stays null for the rest
+                                    // of that bucket.
+                                    daynum = daynum + item1.P;
+                                }
+                                // The running total is carried across cabinets, so after the loop
+                                // P is the sum for all cabinets in the window.
+                                electricity.P = daynum;
+                            }
+                            list.Add(electricity);
+                        }
+                    }
+                    else if (date == "月")
+                    {
+                        for (int i = 0; i < 6; i++)
+                        {
+                            power_loadData electricity = new power_loadData();
+                            // Each bucket starts on one of the last six days but ends a month
+                            // later; for today on the 10th, i = 0 spans the 10th to the 10th of
+                            // next month.
+                            electricity.time = DateTime.Now.AddDays(-i).ToString("dd号");
+                            sdate = DateTime.Now.AddDays(-i).ToString("yyyy-MM-dd") + " 00:00:00";
+                            edate = DateTime.Now.AddDays(-i).AddMonths(1).ToString("yyyy-MM-dd") + " 00:00:00";
+                            decimal num1 = 0;
+                            decimal? daynum = num1;
+                            foreach (var item in device_Infos)
+                            {
+                                //获取每个时间所有柜体的数据
+                                var electric = bll.GetModelListDate("", currDate).ToList()
+                                    .Where(x => x.DeviceId == item.DeviceId).ToList();
+                                var electric1 = electric.Where(x =>
+                                x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
+                                foreach (var item1 in electric1)
+                                {
+                                    daynum = daynum + item1.P;
+                                }
+                                electricity.P = daynum;
+                            }
+                            list.Add(electricity);
+                        }
+                    }
+                    else if (date == "年")
+                    {
+                        for (int i = 0; i < 6; i++)
+                        {
+                            power_loadData electricity = new power_loadData();
+                            // Each bucket starts on the first of the current month in one of the
+                            // last six years and spans one year, while the label shows only the
+                            // month.
+                            electricity.time = DateTime.Now.AddYears(-i).ToString("MM月");
+                            sdate = DateTime.Now.AddYears(-i).ToString("yyyy-MM") + "-01" + " 00:00:00";
+                            edate = DateTime.Now.AddYears(-i).AddYears(1).ToString("yyyy-MM") + "-01" + " 00:00:00";
+                            decimal num1 = 0;
+                            decimal? daynum = num1;
+                            foreach (var item in device_Infos)
+                            {
+                                //获取每个时间所有柜体的数据
+                                var electric = bll.GetModelListDate("", currDate).ToList()
+                                .Where(x => x.DeviceId == item.DeviceId).ToList();
+                                var electric1 = electric.Where(x =>
+                                x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
+                                foreach (var item1 in electric1)
+                                {
+                                    daynum = daynum + item1.P;
+                                }
+                                electricity.P = daynum;
+                            }
+                            list.Add(electricity);
+                        }
+                    }
+                    returndata.code = 200;
+                    returndata.msg = "成功";
+                    returndata.data = list;
+                }
+                else
+                {
+                    // Code 201 marks a missing parameter in the body; no query runs.
+                    returndata.code = 201;
+                    returndata.msg = "参数为空";
+                }
+            }
+            catch (Exception ex)
+            {
+                returndata.code = 500;
+                returndata.msg = "失败，" + ex.Message;
+            }
+            //定义一个Http的请求结果
+            var result = new HttpResponseMessage { Content = new StringContent(JsonConvert.SerializeObject(returndata), Encoding.GetEncoding("UTF-8"), "application/json") };
+            return result;
+        }
+    }
+}
