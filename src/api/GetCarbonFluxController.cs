@@ -144,7 +144,7 @@ namespace MelbeVel.Controllers.api
                         zhaomingStimeData = zhaomingStimeData + sitem.EH;
                     }
                 }
-                decimal? zhaoming = 0;
+                decimal? zhaoming = zhaomingZtimeData - zhaomingStimeData;
                 t2.ThreeValue = Math.Round(Convert.ToDecimal(zhaoming / TransformFactor * Convert.ToDecimal(0.5703)), 3);
                 kongtiaolist.Add(t2);
                 //电梯末级

@@ -1,12 +1,9 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using MelbeVel.Models;
 using System.Collections.Generic;
-using MelbeVel.Filters;
 using System.Web.Http;
 using Newtonsoft.Json;
-using Models.Web;
 using System.Net.Http;
 using System.Text;
 using DataServer.Model;

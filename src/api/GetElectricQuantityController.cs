@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Web.Http;
 using DataServer;
+using BLL = DataServer.BLL;
 using DataServer.api;
 using DataServer.Model;
 using log4net;

@@ -168,7 +168,7 @@ namespace MelbeVel.Controllers.api
                         sumt_zdm = sumt_zdm + bitem.EH;
                     }
                     //上月月末读数
-                    var datat_qdm = bll.GetModelListDate("", jDateMonthDay).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(qmdate)).ToList();
+                    var datat_qdm = bll.GetModelListDate("", qDateMonthDay).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(qmdate)).ToList();
                     foreach (var bitem in datat_qdm)
                     {
                         sumt_qdm = sumt_qdm + bitem.EH;
@@ -208,8 +208,8 @@ namespace MelbeVel.Controllers.api
                 datenow_day = datenow_day.AddYears(-2);
                 string qydate = datenow_day.ToString("yyyy-12-31 00:00:00");
                 DateTime dt_zj = Convert.ToDateTime(qydate);
-                //前一个月时间
-                string qDateDayYear = qmdate.ToString("yyyyMM");
+                //前年年末所在月的表
+                string qDateDayYear = dt_zj.ToString("yyyyMM");
                 bool _qdatedayYear = bll.IsExistsTable(dataBaseName, "electricity_data_" + qDateDayYear);
                 if (!_qdatedayYear)
                 {

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Text;
 using System.Web.Http;
 using DataServer;
+using BLL = DataServer.BLL;
 using DataServer.api;
 using DataServer.Model;
 using Newtonsoft.Json;

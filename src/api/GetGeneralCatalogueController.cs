@@ -78,13 +78,12 @@ namespace MelbeVel.Controllers.api
                             yjie_d = yjie_d + yeardevicemodel.EH;
                         }
                         general_catalogueData cdata = new general_catalogueData();                                                
-                        // By operator precedence, only yjie_d is divided by allpa and scaled by
-                        // 0.5703; jie_d is subtracted whole. The fixed term adds 4 × 0.5703 =
-                        // 2.2812.
-                        cdata.TotalRelease = Math.Round(Convert.ToDecimal(jie_d - yjie_d / allpa * Convert.ToDecimal(0.5703)),3) + (4 * Convert.ToDecimal(0.5703));//总减排量
+                        // The difference is divided before scaling, as in the month branch. The
+                        // fixed term adds 4 × 0.5703 = 2.2812.
+                        cdata.TotalRelease = Math.Round(Convert.ToDecimal((jie_d - yjie_d) / allpa * Convert.ToDecimal(0.5703)),3) + (4 * Convert.ToDecimal(0.5703));//总减排量
                         cdata.CarbonReduction = Convert.ToDecimal(742.81); //已节约标准煤
                         cdata.CarbonOffset = 0; //二氧化碳减排量
-                        cdata.Electricity = Math.Round(Convert.ToDecimal(jie_d - yjie_d / allpa * Convert.ToDecimal(0.5703)),3);//增加电总共多少度
+                        cdata.Electricity = Math.Round(Convert.ToDecimal((jie_d - yjie_d) / allpa * Convert.ToDecimal(0.5703)),3);//增加电总共多少度
                         cdata.NaturalGas = (4 * Convert.ToDecimal(0.5703));
                         li.Add(cdata);
                     }

@@ -1,10 +1,3 @@
-using MelbeVel.Utils;
-using MelbeVel.Utils.Log;
-using MelbeVel.Utils.MQTT;
-using MelbeVel.Utils.Remote;
-using MelbeVel.Utils.SocketServer;
-using MelbeVel.Utils.TPLink;
-using Modbus.Utility;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,4 +1,5 @@
 using DataServer;
+using BLL = DataServer.BLL;
 using DataServer.api;
 using DataServer.Model;
 using Newtonsoft.Json;

@@ -1,6 +1,6 @@
 using DataServer;
 using DataServer.api;
-using DataServer.BLL;
+using BLL = DataServer.BLL;
 using DataServer.Model;
 using Newtonsoft.Json;
 using System;

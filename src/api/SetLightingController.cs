@@ -1,4 +1,5 @@
 using DataServer;
+using BLL = DataServer.BLL;
 using DataServer.api;
 using Newtonsoft.Json;
 using System;

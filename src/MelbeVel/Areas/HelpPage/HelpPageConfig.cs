@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Net.Http.Headers;
 using System.Web;
 using System.Web.Http;
-using MelbeVel.Areas.HelpPage.ModelDescriptions;
 using MelbeVel.Areas.HelpPage.Models;
 
 namespace MelbeVel.Areas.HelpPage
