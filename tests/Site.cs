@@ -22,6 +22,12 @@ namespace MelbeVel.Tests
         protected static readonly DateTime Hour = Now.Date.AddHours(Now.Hour);
         protected static readonly DateTime Today = Now.Date;
 
+        /// <summary>Use from midnight to the current whole hour: none before 01:00, when both are one instant.</summary>
+        protected static decimal SinceMidnight(decimal use)
+        {
+            return Hour == Today ? 0 : use;
+        }
+
         /// <summary>Empties every table and drops the month tables, so each test seeds its own rows.</summary>
         protected Site()
         {

@@ -1,0 +1,63 @@
+using System.Linq;
+using Xunit;
+
+namespace MelbeVel.Tests
+{
+    /// <summary>Distribution rooms: 配电室1 科技馆一楼, 配电室2 the heat-pump floor, 配电室3 图书馆一楼.</summary>
+    public class RoomTests : Site
+    {
+        [Fact]
+        public void RoomElectricityGivesTheRoomsHourlyUse()
+        {
+            Device(1, "柜1", "科技馆一楼");
+            Device(2, "柜2", "图书馆一楼");
+            Reading(1, Hour.AddHours(-1), 10);
+            Reading(1, Hour, 14);
+            Reading(2, Hour.AddHours(-1), 0);
+            Reading(2, Hour, 100);
+            var data = Data("/api/GetRoomElectricity?type=配电室1&date=日");
+            Assert.Equal(6, data.Count());
+            Assert.Equal(4m, (decimal)data[0]["EH"]);
+        }
+
+        [Fact]
+        public void ChamberLoadSumsTheRoomsPower()
+        {
+            Device(1, "柜1", "科技馆负一层地源热泵");
+            Device(2, "柜2", "科技馆一楼");
+            Reading(1, Hour, 1, p: 8);
+            Reading(2, Hour, 1, p: 100);
+            var data = Data("/api/GetChamberLoad?type=配电室2&date=日");
+            Assert.Equal(8m, (decimal)data[0]["P"]);
+        }
+
+        [Fact]
+        public void EquipmentMonitoringNumbersTheDevicesAndMarksStopped()
+        {
+            Device(1, "柜1", "图书馆一楼");
+            Device(2, "柜2", "图书馆一楼");
+            Reading(1, Today.AddDays(-1), 10);
+            Reading(1, Hour, 15);
+            Reading(2, Today.AddDays(-1), 7);
+            Reading(2, Hour, 7);
+            var data = Data("/api/GetEquipmentMonitoring?type=配电室3");
+            Assert.Equal(new[] { 1, 2 }, data.Select(x => (int)x["SerialNumber"]));
+            Assert.Equal(new[] { 5m, 0m }, data.Select(x => (decimal)x["EH"]));
+            Assert.Equal(new[] { 1, 0 }, data.Select(x => (int)x["DeviceState"]));
+        }
+
+        [Fact]
+        public void CellRankingOrdersTheRoomsCells()
+        {
+            Device(1, "柜1", "科技馆一楼");
+            Device(2, "柜2", "科技馆一楼");
+            Reading(1, Today.AddDays(-1), 10);
+            Reading(1, Hour, 15);
+            Reading(2, Today.AddDays(-1), 10);
+            Reading(2, Hour, 40);
+            var data = Data("/api/GetCellRanking?type=配电室1");
+            Assert.Equal(new[] { "柜2", "柜1" }, data.Select(x => (string)x["CellName"]));
+            Assert.Equal(new[] { 30m, 5m }, data.Select(x => (decimal)x["EH"]));
+        }
+    }
+}
