@@ -19,28 +19,31 @@ namespace DataServer.DAL
         /// <summary>
         /// 执行查询，按列名把每一行填进 T 的同名属性
         /// </summary>
-        public static List<T> Query<T>(string sql, params MySqlParameter[] parameters) where T : new()
+        public static List<T> Query<T>(string sql) where T : new()
         {
             List<T> list = new List<T>();
             using (MySqlConnection conn = new MySqlConnection(ConnectionString))
             using (MySqlCommand cmd = new MySqlCommand(sql, conn))
             {
-                cmd.Parameters.AddRange(parameters);
                 conn.Open();
                 using (MySqlDataReader reader = cmd.ExecuteReader())
                 {
+                    PropertyInfo[] properties = new PropertyInfo[reader.FieldCount];
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        properties[i] = typeof(T).GetProperty(reader.GetName(i));
+                    }
                     while (reader.Read())
                     {
                         T model = new T();
                         for (int i = 0; i < reader.FieldCount; i++)
                         {
-                            PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                            if (property == null || reader.IsDBNull(i))
+                            if (properties[i] == null || reader.IsDBNull(i))
                             {
                                 continue;
                             }
-                            Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                            property.SetValue(model, Convert.ChangeType(reader.GetValue(i), type));
+                            Type type = Nullable.GetUnderlyingType(properties[i].PropertyType) ?? properties[i].PropertyType;
+                            properties[i].SetValue(model, Convert.ChangeType(reader.GetValue(i), type));
                         }
                         list.Add(model);
                     }
