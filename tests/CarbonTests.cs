@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using Xunit;
@@ -35,9 +36,11 @@ namespace MelbeVel.Tests
             Assert.Equal(1.711m + 0.493m, (decimal)data["AggregateValue"]);
             var gas = data["list"][0];
             Assert.Equal(0.493m, (decimal)gas["SecondValue"]);
-            Assert.Equal(1.711m, (decimal)data["list"][1]["SecondValue"]);
-            Assert.Equal(new[] { "空调", "照明", "电梯", "其它" }, gas["list"].Select(x => (string)x["ThreeName"]));
-            Assert.Equal(new[] { 0.570m, 1.141m, 0m, 0m }, gas["list"].Select(x => (decimal)x["ThreeValue"]));
+            Assert.Equal(JTokenType.Null, gas["list"].Type);
+            var electricity = data["list"][1];
+            Assert.Equal(1.711m, (decimal)electricity["SecondValue"]);
+            Assert.Equal(new[] { "空调", "照明", "电梯", "其它" }, electricity["list"].Select(x => (string)x["ThreeName"]));
+            Assert.Equal(new[] { 0.570m, 1.141m, 0m, 0m }, electricity["list"].Select(x => (decimal)x["ThreeValue"]));
         }
 
         [Fact]

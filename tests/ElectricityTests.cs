@@ -108,8 +108,16 @@ namespace MelbeVel.Tests
             Reading(1, Hour, 1, p: 5);
             Reading(2, Hour, 1, p: 6);
             Reading(2, Hour.AddHours(-1), 1, p: 100);
+            Reading(1, Today.AddDays(-2).AddHours(12), 1, p: 1000);
             var data = Data("/api/GetPowerLoad?date=日");
             Assert.Equal(11m, (decimal)data[0]["P"]);
+            var days = Data("/api/GetPowerLoad?date=月");
+            Assert.Equal(Today.AddDays(-2).ToString("dd号"), (string)days[2]["time"]);
+            Assert.Equal(11 + SinceMidnight(100), (decimal)days[0]["P"]);
+            Assert.Equal(ThisMonth(Today.AddDays(-2), 1000), (decimal)days[2]["P"]);
+            var months = Data("/api/GetPowerLoad?date=年");
+            Assert.Equal(Enumerable.Range(0, 6).Select(i => Now.AddMonths(-i).ToString("MM月")), months.Select(x => (string)x["time"]));
+            Assert.Equal(11 + ThisMonth(Hour.AddHours(-1), 100) + ThisMonth(Today.AddDays(-2), 1000), (decimal)months[0]["P"]);
         }
     }
 }

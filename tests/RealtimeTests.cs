@@ -43,13 +43,13 @@ namespace MelbeVel.Tests
             Device(1, "柜1");
             Device(2, "柜1");
             Device(3, "柜3");
-            Reading(1, Hour, 7);
-            Reading(2, Hour, 3);
-            Reading(3, Hour, 100);
+            Reading(1, Hour, 7, p: 4);
+            Reading(2, Hour, 3, p: 5);
+            Reading(3, Hour, 100, p: 100);
             var data = Data("/api/GetDistributionPower", new { name = "柜1" });
             Assert.Equal(6, data.Count());
             Assert.Equal(Hour.ToString("HH:00"), (string)data[0]["time"]);
-            Assert.Equal(10m, (decimal)data[0]["P"]);
+            Assert.Equal(9m, (decimal)data[0]["P"]);
         }
 
         [Fact]

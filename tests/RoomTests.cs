@@ -25,10 +25,23 @@ namespace MelbeVel.Tests
         {
             Device(1, "柜1", "科技馆负一层地源热泵");
             Device(2, "柜2", "科技馆一楼");
+            Device(3, "柜3", "图书馆一楼");
             Reading(1, Hour, 1, p: 8);
             Reading(2, Hour, 1, p: 100);
+            Reading(3, Hour, 1, p: 30);
             var data = Data("/api/GetChamberLoad?type=配电室2&date=日");
             Assert.Equal(8m, (decimal)data[0]["P"]);
+            for (int id = 1; id <= 3; id++) Reading(id, Today.AddDays(-1).AddHours(12), 1, p: 50);
+            decimal yesterday = ThisMonth(Today.AddDays(-1), 50);
+            foreach (var (room, hour) in new[] { ("配电室1", 100m), ("配电室2", 8m), ("配电室3", 30m) })
+            {
+                var days = Data("/api/GetChamberLoad?type=" + room + "&date=月");
+                Assert.Equal(Enumerable.Range(0, 6).Select(i => Today.AddDays(-i).ToString("dd号")), days.Select(x => (string)x["time"]));
+                Assert.Equal(new[] { hour, yesterday }, days.Take(2).Select(x => (decimal)x["P"]));
+                var months = Data("/api/GetChamberLoad?type=" + room + "&date=年");
+                Assert.Equal(Now.ToString("MM月"), (string)months[0]["time"]);
+                Assert.Equal(hour + yesterday, (decimal)months[0]["P"]);
+            }
         }
 
         [Fact]

@@ -84,7 +84,7 @@ namespace MelbeVel.Tests
                 Reading(id, Today.AddDays(-1), 0);
                 Reading(id, Hour, id * 1000);
             }
-            var levels = Data("/api/GetCarbonFlux")[0]["list"][0]["list"];
+            var levels = Data("/api/GetCarbonFlux")[0]["list"][1]["list"];
             Assert.Equal(new[] { 1.141m, 0.570m, 1.711m, 2.281m }, levels.Select(x => (decimal)x["ThreeValue"]));
         }
 

@@ -28,6 +28,12 @@ namespace MelbeVel.Tests
             return Hour == Today ? 0 : use;
         }
 
+        /// <summary>Use read from the current month's table only: none at a time in an earlier month.</summary>
+        protected static decimal ThisMonth(DateTime time, decimal use)
+        {
+            return time.Month == Now.Month ? use : 0;
+        }
+
         /// <summary>Empties every table and drops the month tables, so each test seeds its own rows.</summary>
         protected Site()
         {

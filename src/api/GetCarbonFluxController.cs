@@ -197,7 +197,7 @@ namespace MelbeVel.Controllers.api
                 t4.ThreeValue = Math.Round(Convert.ToDecimal(qita / TransformFactor * Convert.ToDecimal(0.5703)), 3);
                 kongtiaolist.Add(t4);
 
-                s.list = kongtiaolist;
+                s2.list = kongtiaolist;
 
                 datalist.Add(one);
                 get_.code = 200;

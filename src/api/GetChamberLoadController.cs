@@ -11,7 +11,7 @@ using DataServer.api;
 namespace MelbeVel.Controllers.api
 {
     /// <summary>
-    /// Returns the power totals of one distribution room for six consecutive hours, days or years,
+    /// Returns the power totals of one distribution room for six consecutive hours, days or months,
     /// as JSON wrapped in a get_power_load object.
     /// </summary>
     public class GetChamberLoadController : ApiController
@@ -107,9 +107,8 @@ namespace MelbeVel.Controllers.api
                             {
 
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
-                                // The label is the two-digit month followed by 月, so slots on days
-                                // of the same month share the same label.
-                                string day = DateTime.Now.AddDays(-i).ToString("MM月");
+                                // The label is the two-digit day followed by 号.
+                                string day = DateTime.Now.AddDays(-i).ToString("dd号");
                                 obj.time = day;
                                 // Each slot is one calendar day from midnight up to the next
                                 // midnight, the newest (today) first.
@@ -147,17 +146,14 @@ namespace MelbeVel.Controllers.api
                             {
 
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
-                                // The label steps back one month per slot while the window below
-                                // steps back one year per slot.
+                                // The label and the window step back one month per slot.
                                 string day = DateTime.Now.AddMonths(-i).ToString("MM月");
                                 obj.time = day;
-                                // Each slot spans one year, starting at midnight on today's
-                                // calendar date i years back and ending at midnight on the same
-                                // date a year later. For i=0 the window starts today and runs a
-                                // year ahead.
-                                DateTime date1 = DateTime.Now.AddYears(-i);
-                                string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
-                                string edate = date1.AddYears(1).ToString("yyyy-MM-dd") + " 00:00:00";
+                                // Each slot spans one calendar month, from its first day up to the
+                                // first day of the next month, the current month first.
+                                DateTime date1 = DateTime.Now.AddMonths(-i);
+                                string sdate = date1.ToString("yyyy-MM") + "-01 00:00:00";
+                                string edate = date1.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
 
                                 decimal total = 0;
                                 decimal? total_int = total;
@@ -235,7 +231,7 @@ namespace MelbeVel.Controllers.api
                             {
 
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
-                                string day = DateTime.Now.AddDays(-i).ToString("MM月");
+                                string day = DateTime.Now.AddDays(-i).ToString("dd号");
                                 obj.time = day;
                                 DateTime date1 = DateTime.Now.AddDays(-i);
                                 string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
@@ -270,9 +266,9 @@ namespace MelbeVel.Controllers.api
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
                                 string day = DateTime.Now.AddMonths(-i).ToString("MM月");
                                 obj.time = day;
-                                DateTime date1 = DateTime.Now.AddYears(-i);
-                                string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
-                                string edate = date1.AddYears(1).ToString("yyyy-MM-dd") + " 00:00:00";
+                                DateTime date1 = DateTime.Now.AddMonths(-i);
+                                string sdate = date1.ToString("yyyy-MM") + "-01 00:00:00";
+                                string edate = date1.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
 
                                 decimal total = 0;
                                 decimal? total_int = total;
@@ -347,7 +343,7 @@ namespace MelbeVel.Controllers.api
                             {
 
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
-                                string day = DateTime.Now.AddDays(-i).ToString("MM月");
+                                string day = DateTime.Now.AddDays(-i).ToString("dd号");
                                 obj.time = day;
                                 DateTime date1 = DateTime.Now.AddDays(-i);
                                 string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
@@ -382,9 +378,9 @@ namespace MelbeVel.Controllers.api
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
                                 string day = DateTime.Now.AddMonths(-i).ToString("MM月");
                                 obj.time = day;
-                                DateTime date1 = DateTime.Now.AddYears(-i);
-                                string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
-                                string edate = date1.AddYears(1).ToString("yyyy-MM-dd") + " 00:00:00";
+                                DateTime date1 = DateTime.Now.AddMonths(-i);
+                                string sdate = date1.ToString("yyyy-MM") + "-01 00:00:00";
+                                string edate = date1.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
 
                                 decimal total = 0;
                                 decimal? total_int = total;

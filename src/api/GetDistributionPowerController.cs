@@ -19,7 +19,7 @@ namespace MelbeVel.Controllers.api
         device_info bll_info = new device_info();
         electricity_data bll = new electricity_data();
         /// <summary>
-        /// Returns six hourly EH totals for the devices named room.name, newest hour first. A null
+        /// Returns six hourly P totals for the devices named room.name, newest hour first. A null
         /// body throws and is reported as 500.
         /// </summary>
         public HttpResponseMessage Get([FromBody] select_switching_name room)
@@ -51,7 +51,7 @@ namespace MelbeVel.Controllers.api
                             var zhs = bll.GetModelListDate("", month).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                             foreach (var item in zhs)
                             {
-                                indd = indd + item.EH;
+                                indd = indd + item.P;
                             }
                             // P is assigned inside the device loop. When no device matches the
                             // name, P is never assigned and keeps the model's default.

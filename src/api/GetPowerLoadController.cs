@@ -98,12 +98,11 @@ namespace MelbeVel.Controllers.api
                         for (int i = 0; i < 6; i++)
                         {
                             power_loadData electricity = new power_loadData();
-                            // Each bucket starts on one of the last six days but ends a month
-                            // later; for today on the 10th, i = 0 spans the 10th to the 10th of
-                            // next month.
+                            // Each bucket is one of the last six days, from its midnight to the
+                            // next midnight; for today on the 10th, i = 0 spans the 10th.
                             electricity.time = DateTime.Now.AddDays(-i).ToString("dd号");
                             sdate = DateTime.Now.AddDays(-i).ToString("yyyy-MM-dd") + " 00:00:00";
-                            edate = DateTime.Now.AddDays(-i).AddMonths(1).ToString("yyyy-MM-dd") + " 00:00:00";
+                            edate = DateTime.Now.AddDays(-i).AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
                             decimal num1 = 0;
                             decimal? daynum = num1;
                             foreach (var item in device_Infos)
@@ -127,12 +126,11 @@ namespace MelbeVel.Controllers.api
                         for (int i = 0; i < 6; i++)
                         {
                             power_loadData electricity = new power_loadData();
-                            // Each bucket starts on the first of the current month in one of the
-                            // last six years and spans one year, while the label shows only the
-                            // month.
-                            electricity.time = DateTime.Now.AddYears(-i).ToString("MM月");
-                            sdate = DateTime.Now.AddYears(-i).ToString("yyyy-MM") + "-01" + " 00:00:00";
-                            edate = DateTime.Now.AddYears(-i).AddYears(1).ToString("yyyy-MM") + "-01" + " 00:00:00";
+                            // Each bucket is one of the last six months, from its first day to the
+                            // first day of the next month.
+                            electricity.time = DateTime.Now.AddMonths(-i).ToString("MM月");
+                            sdate = DateTime.Now.AddMonths(-i).ToString("yyyy-MM") + "-01" + " 00:00:00";
+                            edate = DateTime.Now.AddMonths(-i).AddMonths(1).ToString("yyyy-MM") + "-01" + " 00:00:00";
                             decimal num1 = 0;
                             decimal? daynum = num1;
                             foreach (var item in device_Infos)
