@@ -71,21 +71,20 @@ namespace MelbeVel.Controllers
                             string ztime = "";
                             string dateTime = current.AddDays(-i).ToString("dd号");
                             // Today's end point is the start of the current hour. Earlier days end
-                            // at midnight at the start of that day.
+                            // at the next midnight.
                             if (i == 0)
                             {
                                 ztime = current.AddDays(-i).ToString("yyyy-MM-dd HH:00:00");
                             }
                             else
                             {
-                                ztime = current.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                ztime = current.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                             }
 
-                            // The start point is midnight of the previous day. It can fall in the
-                            // previous month, so that month's table is checked and created as
-                            // well.
-                            string stimes = current.AddDays(-(i + 1)).ToString("yyyy-MM-dd 00:00:00");
-                            string YearNums = current.AddDays(-(i + 1)).ToString("yyyyMM");//前一个月份
+                            // The start point is midnight at the start of the day. Its month's
+                            // table is checked and created as well.
+                            string stimes = current.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                            string YearNums = current.AddDays(-i).ToString("yyyyMM");//前一个月份
                             bool istable2 = bll.IsExistsTable(dataBase, "electricity_data_" + YearNums);//前一个月是否存在表
                                                                                                         //不存在表---创建前一个月表
                             if (!istable2)
@@ -98,7 +97,7 @@ namespace MelbeVel.Controllers
                             decimal? qstotal = qtotal;
                             // Only rows whose EntireTime exactly equals the boundary time are
                             // summed, across all devices. If there are no rows, the sum is 0.
-                            List<electricity_data> sum_list = bll.GetModelListDate("", YearNum).Where(x => x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                            List<electricity_data> sum_list = bll.GetModelListDate("", Convert.ToDateTime(ztime).ToString("yyyyMM")).Where(x => x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             foreach (var item in sum_list)
                             {
                                 qstotal += item.EH;//总电量相加
@@ -139,8 +138,8 @@ namespace MelbeVel.Controllers
                             string ztime = "";
                             DateTime time;
                             // The current month ends at the start of the current hour. Each
-                            // earlier month ends at the day before the first of the following
-                            // month, for example 31 March when i is 1 in April.
+                            // earlier month ends at the first of the following month, for example
+                            // 1 April when i is 1 in April.
                             if (i == 0)
                             {
                                 ztime = current.AddMonths(-i).ToString("yyyy-MM-dd HH:00:00");
@@ -150,14 +149,14 @@ namespace MelbeVel.Controllers
                             {
                                 ztime = current.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
                                 DateTime nums = Convert.ToDateTime(ztime);
-                                time = nums.AddDays(-1);//月底时间
+                                time = nums;//月底时间
                             }
 
                             string stime = current.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
                             DateTime aa = Convert.ToDateTime(stime);
-                            // The start point is the last day of the previous month, so it is read
-                            // from that month's table.
-                            DateTime etime = aa.AddDays(-1);//上月月底时间
+                            // The start point is the first of the month, read from that month's
+                            // table.
+                            DateTime etime = aa;//上月月底时间
                             string YearNums = etime.ToString("yyyyMM");//前一个月份
                             bool istable2 = bll.IsExistsTable(dataBase, "electricity_data_" + YearNums);//前一个月是否存在表
                                                                                                         //不存在表---创建前一个月表
@@ -169,7 +168,7 @@ namespace MelbeVel.Controllers
                             decimal? qstotal = qtotal;
                             // Matching uses exact equality on EntireTime. For earlier months, time
                             // and etime are midnight values.
-                            List<electricity_data> sum_list = bll.GetModelListDate("", YearNum).Where(x => x.EntireTime == Convert.ToDateTime(time)).ToList();
+                            List<electricity_data> sum_list = bll.GetModelListDate("", time.ToString("yyyyMM")).Where(x => x.EntireTime == Convert.ToDateTime(time)).ToList();
                             foreach (var item in sum_list)
                             {
                                 qstotal += item.EH;//总电量相加

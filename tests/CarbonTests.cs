@@ -24,6 +24,18 @@ namespace MelbeVel.Tests
         }
 
         [Fact]
+        public void CarbonEmissionGivesEachDaysAndMonthsCarbon()
+        {
+            Device(1, "主机控制柜", "科技馆负一层地源热泵");
+            Meter(1, 1000, LastMonth, MonthStart, Today.AddDays(-1), Today, Hour);
+            var days = Data("/api/GetCarbonEmission?date=月");
+            Assert.Equal(Today.AddDays(-1).ToString("dd号"), (string)days[1]["time"]);
+            Assert.Equal(new[] { Now.Hour * 0.5703m, 24 * 0.5703m }, days.Take(2).Select(x => (decimal)x["TerrestrialSource"]));
+            var months = Data("/api/GetCarbonEmission?date=年");
+            Assert.Equal(Hours(LastMonth, MonthStart) * 0.5703m, (decimal)months[1]["TerrestrialSource"]);
+        }
+
+        [Fact]
         public void CarbonFluxBreaksTheTotalDownByCategory()
         {
             Device(1, "照明1");
@@ -60,11 +72,13 @@ namespace MelbeVel.Tests
         public void CarbonMeasureGivesDailyCarbon()
         {
             Device(1, "柜1");
-            Reading(1, Today.AddDays(-1), 0);
-            Reading(1, Hour, 2000000);
+            Meter(1, 1000000, LastMonth, MonthStart, Today.AddDays(-1), Today, Hour);
             var data = Data("/api/GetCarbonMeasure?date=月");
             Assert.Equal(Now.ToString("dd号"), (string)data[0]["time"]);
-            Assert.Equal(0.011406m, (decimal)data[0]["CarbonValue"]);
+            Assert.Equal(new[] { Now.Hour * 0.005703m, 24 * 0.005703m }, data.Take(2).Select(x => (decimal)x["CarbonValue"]));
+            var months = Data("/api/GetCarbonMeasure?date=年");
+            Assert.Equal(LastMonth.ToString("MM月"), (string)months[1]["time"]);
+            Assert.Equal(Hours(LastMonth, MonthStart) * 0.005703m, (decimal)months[1]["CarbonValue"]);
         }
 
         [Fact]
@@ -98,10 +112,9 @@ namespace MelbeVel.Tests
         public void GeneralCatalogueOfTheMonth()
         {
             Device(1, "柜1");
-            Reading(1, new DateTime(Now.Year, Now.Month, 1).AddMonths(-1).AddDays(-1), 1000);
-            Reading(1, Hour, 3000);
+            Meter(1, 1000, LastMonth.AddDays(-1), MonthStart, Hour);
             var data = Data("/api/GetGeneralCatalogue?date=月")[0];
-            Assert.Equal(1.141m, (decimal)data["TotalRelease"]);
+            Assert.Equal(Math.Round(Hours(MonthStart, Hour) * 0.5703m, 3), (decimal)data["TotalRelease"]);
             Assert.Equal(Math.Round(742.81m / 12, 10), Math.Round((decimal)data["CarbonReduction"], 10));
         }
     }

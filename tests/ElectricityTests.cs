@@ -12,12 +12,10 @@ namespace MelbeVel.Tests
         public void DailyElectricityComparesTodayWithYesterday()
         {
             Device(1, "主机控制柜", Heat);
-            Reading(1, Today.AddDays(-2), 50);
-            Reading(1, Today.AddDays(-1), 80);
-            Reading(1, Hour, 100);
+            Meter(1, 1, Today.AddDays(-1), Today, Hour);
             var data = Data("/api/GetDailyElectricity")[0];
-            Assert.Equal(20m, (decimal)data["CurrentDate"]);
-            Assert.Equal(30m, (decimal)data["YesterDay"]);
+            Assert.Equal((decimal)Now.Hour, (decimal)data["CurrentDate"]);
+            Assert.Equal(24m, (decimal)data["YesterDay"]);
         }
 
         [Fact]
@@ -29,9 +27,10 @@ namespace MelbeVel.Tests
             Reading(1, Hour, 130);
             Reading(2, Today.AddDays(-1), 10);
             Reading(2, Hour, 60);
+            Device(3, "柜C");
             var data = Data("/api/GetElectricEquipment");
-            Assert.Equal(new[] { "柜B", "柜A" }, data.Select(x => (string)x["ElectricaName"]));
-            Assert.Equal(new[] { 50m, 30m }, data.Select(x => (decimal)x["ElectricaValue"]));
+            Assert.Equal(new[] { "柜B", "柜A", "柜C" }, data.Select(x => (string)x["ElectricaName"]));
+            Assert.Equal(new decimal?[] { 50m, 30m, null }, data.Select(x => (decimal?)x["ElectricaValue"]));
         }
 
         [Fact]
@@ -88,6 +87,32 @@ namespace MelbeVel.Tests
         }
 
         [Fact]
+        public void ElectricQuantityGivesEachDaysAndMonthsUse()
+        {
+            Device(1, "柜1");
+            Meter(1, 1, LastMonth, MonthStart, Today.AddDays(-1), Today, Hour);
+            var days = Data("/api/GetElectricQuantity?date=月");
+            Assert.Equal(Today.AddDays(-1).ToString("dd号"), (string)days[1]["time"]);
+            Assert.Equal(new[] { (decimal)Now.Hour, 24m }, days.Take(2).Select(x => (decimal)x["EH"]));
+            var months = Data("/api/GetElectricQuantity?date=年");
+            Assert.Equal(LastMonth.ToString("MM月"), (string)months[1]["time"]);
+            Assert.Equal(new[] { Hours(MonthStart, Hour), Hours(LastMonth, MonthStart) }, months.Take(2).Select(x => (decimal)x["EH"]));
+        }
+
+        [Fact]
+        public void EnergyTrendsGivesEachDaysAndMonthsUse()
+        {
+            Device(1, "主机控制柜", Heat);
+            Meter(1, 1, LastMonth, MonthStart, Today.AddDays(-1), Today, Hour);
+            var days = Data("/api/GetEnergyTrends?date=月");
+            Assert.Equal(Today.AddDays(-1).ToString("dd号"), (string)days[1]["time"]);
+            Assert.Equal(new[] { (decimal)Now.Hour, 24m }, days.Take(2).Select(x => (decimal)x["EH"]));
+            var months = Data("/api/GetEnergyTrends?date=年");
+            Assert.Equal(LastMonth.ToString("MM月"), (string)months[1]["time"]);
+            Assert.Equal(new[] { Hours(MonthStart, Hour), Hours(LastMonth, MonthStart) }, months.Take(2).Select(x => (decimal)x["EH"]));
+        }
+
+        [Fact]
         public void EnergyTrendsCountsOnlyTheHeatPumpFloor()
         {
             Device(1, "主机控制柜", Heat);
@@ -109,15 +134,17 @@ namespace MelbeVel.Tests
             Reading(2, Hour, 1, p: 6);
             Reading(2, Hour.AddHours(-1), 1, p: 100);
             Reading(1, Today.AddDays(-2).AddHours(12), 1, p: 1000);
+            Reading(2, LastMonth.AddDays(3), 1, p: 7);
             var data = Data("/api/GetPowerLoad?date=日");
             Assert.Equal(11m, (decimal)data[0]["P"]);
             var days = Data("/api/GetPowerLoad?date=月");
             Assert.Equal(Today.AddDays(-2).ToString("dd号"), (string)days[2]["time"]);
             Assert.Equal(11 + SinceMidnight(100), (decimal)days[0]["P"]);
-            Assert.Equal(ThisMonth(Today.AddDays(-2), 1000), (decimal)days[2]["P"]);
+            Assert.Equal(1000m, (decimal)days[2]["P"]);
             var months = Data("/api/GetPowerLoad?date=年");
             Assert.Equal(Enumerable.Range(0, 6).Select(i => Now.AddMonths(-i).ToString("MM月")), months.Select(x => (string)x["time"]));
             Assert.Equal(11 + ThisMonth(Hour.AddHours(-1), 100) + ThisMonth(Today.AddDays(-2), 1000), (decimal)months[0]["P"]);
+            Assert.Equal(7 + 100 - ThisMonth(Hour.AddHours(-1), 100) + 1000 - ThisMonth(Today.AddDays(-2), 1000), (decimal)months[1]["P"]);
         }
     }
 }

@@ -46,15 +46,15 @@ namespace MelbeVel.Tests
         [Fact]
         public void DeviceOperationMarksSystemsWhoseDevicesAllReport()
         {
-            Exec("insert into device_operation (EntryName, InstrumentAddress, EquipmentClassification) values ('空调系统', 'A1', '电表'), ('照明系统', 'A2', '电表')");
+            Exec("insert into device_operation (EntryName, InstrumentAddress, EquipmentClassification) values ('空调系统', 'A1', '电表'), ('照明系统', 'A2', '电表'), ('给排水系统', 'A3', '电表')");
             Device(1, "空调1");
             Device(2, "照明1");
             Device(3, "照明2");
             Reading(1, Hour, 1);
             Reading(2, Hour, 1);
             var data = Data("/api/GetDeviceOperation");
-            Assert.Equal(new[] { "A1", "A2" }, data.Select(x => (string)x["InstrumentAddress"]));
-            Assert.Equal(new[] { 1, 0 }, data.Select(x => (int)x["SystematicState"]));
+            Assert.Equal(new[] { "A1", "A2", "A3" }, data.Select(x => (string)x["InstrumentAddress"]));
+            Assert.Equal(new[] { 1, 0, 0 }, data.Select(x => (int)x["SystematicState"]));
             Assert.Equal("电表", (string)data[0]["InstrumentType"]);
         }
 

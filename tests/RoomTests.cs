@@ -21,6 +21,26 @@ namespace MelbeVel.Tests
         }
 
         [Fact]
+        public void RoomElectricityGivesEachDaysAndMonthsUse()
+        {
+            var rooms = new[] { ("配电室1", "科技馆一楼"), ("配电室2", "科技馆负一层地源热泵"), ("配电室3", "图书馆一楼") };
+            for (int id = 1; id <= 3; id++)
+            {
+                Device(id, "柜" + id, rooms[id - 1].Item2);
+                Meter(id, id, LastMonth, MonthStart, Today.AddDays(-1), Today, Hour);
+            }
+            for (int id = 1; id <= 3; id++)
+            {
+                var days = Data("/api/GetRoomElectricity?type=" + rooms[id - 1].Item1 + "&date=月");
+                Assert.Equal(Today.AddDays(-1).ToString("dd号"), (string)days[1]["time"]);
+                Assert.Equal(new[] { id * Now.Hour, id * 24m }, days.Take(2).Select(x => (decimal)x["EH"]));
+                var months = Data("/api/GetRoomElectricity?type=" + rooms[id - 1].Item1 + "&date=年");
+                Assert.Equal(LastMonth.ToString("MM月"), (string)months[1]["time"]);
+                Assert.Equal(new[] { id * Hours(MonthStart, Hour), id * Hours(LastMonth, MonthStart) }, months.Take(2).Select(x => (decimal)x["EH"]));
+            }
+        }
+
+        [Fact]
         public void ChamberLoadSumsTheRoomsPower()
         {
             Device(1, "柜1", "科技馆负一层地源热泵");
@@ -32,15 +52,16 @@ namespace MelbeVel.Tests
             var data = Data("/api/GetChamberLoad?type=配电室2&date=日");
             Assert.Equal(8m, (decimal)data[0]["P"]);
             for (int id = 1; id <= 3; id++) Reading(id, Today.AddDays(-1).AddHours(12), 1, p: 50);
-            decimal yesterday = ThisMonth(Today.AddDays(-1), 50);
+            for (int id = 1; id <= 3; id++) Reading(id, LastMonth.AddDays(3).AddHours(12), 1, p: 20);
             foreach (var (room, hour) in new[] { ("配电室1", 100m), ("配电室2", 8m), ("配电室3", 30m) })
             {
                 var days = Data("/api/GetChamberLoad?type=" + room + "&date=月");
                 Assert.Equal(Enumerable.Range(0, 6).Select(i => Today.AddDays(-i).ToString("dd号")), days.Select(x => (string)x["time"]));
-                Assert.Equal(new[] { hour, yesterday }, days.Take(2).Select(x => (decimal)x["P"]));
+                Assert.Equal(new[] { hour, 50m }, days.Take(2).Select(x => (decimal)x["P"]));
                 var months = Data("/api/GetChamberLoad?type=" + room + "&date=年");
                 Assert.Equal(Now.ToString("MM月"), (string)months[0]["time"]);
-                Assert.Equal(hour + yesterday, (decimal)months[0]["P"]);
+                Assert.Equal(hour + ThisMonth(Today.AddDays(-1), 50), (decimal)months[0]["P"]);
+                Assert.Equal(20 + 50 - ThisMonth(Today.AddDays(-1), 50), (decimal)months[1]["P"]);
             }
         }
 
@@ -68,9 +89,11 @@ namespace MelbeVel.Tests
             Reading(1, Hour, 15);
             Reading(2, Today.AddDays(-1), 10);
             Reading(2, Hour, 40);
+            Device(3, "柜3", "科技馆一楼");
+            Reading(3, Hour, 100);
             var data = Data("/api/GetCellRanking?type=配电室1");
-            Assert.Equal(new[] { "柜2", "柜1" }, data.Select(x => (string)x["CellName"]));
-            Assert.Equal(new[] { 30m, 5m }, data.Select(x => (decimal)x["EH"]));
+            Assert.Equal(new[] { "柜2", "柜1", "柜3" }, data.Select(x => (string)x["CellName"]));
+            Assert.Equal(new decimal?[] { 30m, 5m, null }, data.Select(x => (decimal?)x["EH"]));
         }
     }
 }

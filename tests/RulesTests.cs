@@ -60,7 +60,7 @@ namespace MelbeVel.Tests
             Assert.False(TableExists(Now.AddMonths(-5)));
             Data("/api/GetRoomElectricity?type=配电室1&date=年");
             Assert.True(TableExists(Now.AddMonths(-5)));
-            Assert.True(TableExists(Now.AddMonths(-6)));
+            Assert.False(TableExists(Now.AddMonths(-6)));
         }
 
         [Fact]
@@ -68,10 +68,10 @@ namespace MelbeVel.Tests
         {
             DateTime month = new DateTime(Now.Year, Now.Month, 1);
             Device(1, "柜1", "科技馆一楼");
-            Reading(1, month.AddDays(-1), 50);
-            Reading(1, month.AddMonths(-1).AddDays(-1), 20);
+            Reading(1, month, 50);
+            Reading(1, month.AddMonths(-1), 20);
             var data = Data("/api/GetRoomElectricity?type=配电室1&date=年");
-            Assert.Equal(month.AddDays(-1).ToString("MM月"), (string)data[1]["time"]);
+            Assert.Equal(month.AddMonths(-1).ToString("MM月"), (string)data[1]["time"]);
             Assert.Equal(30m, (decimal)data[1]["EH"]);
         }
 

@@ -1,6 +1,7 @@
 using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Xunit;
@@ -21,6 +22,8 @@ namespace MelbeVel.Tests
         /// <summary>The current whole hour.</summary>
         protected static readonly DateTime Hour = Now.Date.AddHours(Now.Hour);
         protected static readonly DateTime Today = Now.Date;
+        protected static readonly DateTime MonthStart = new DateTime(Now.Year, Now.Month, 1);
+        protected static readonly DateTime LastMonth = MonthStart.AddMonths(-1);
 
         /// <summary>Use from midnight to the current whole hour: none before 01:00, when both are one instant.</summary>
         protected static decimal SinceMidnight(decimal use)
@@ -28,7 +31,7 @@ namespace MelbeVel.Tests
             return Hour == Today ? 0 : use;
         }
 
-        /// <summary>Use read from the current month's table only: none at a time in an earlier month.</summary>
+        /// <summary>Use that falls in the current month: none at a time in an earlier month.</summary>
         protected static decimal ThisMonth(DateTime time, decimal use)
         {
             return time.Month == Now.Month ? use : 0;
@@ -87,6 +90,17 @@ namespace MelbeVel.Tests
                 " Reserve1 varchar(255), Reserve2 varchar(255), Reserve3 varchar(255), Reserve4 varchar(255), Reserve5 varchar(255))");
             Exec("insert into " + table + " (DeviceId, EH, P, Ia, Ib, Ic, Ua, Ub, Uc, ServiceRating, CreateTime, EntireTime) values (@p0, @p1, @p2, @p3, @p3 + 1, @p3 + 2, @p4, @p4 + 1, @p4 + 2, @p5, @p6, @p6)",
                 device, eh, p, i, u, rating, time);
+        }
+
+        /// <summary>A cumulative meter counting perHour an hour since 2000: one reading at each distinct time.</summary>
+        protected static void Meter(int device, decimal perHour, params DateTime[] times)
+        {
+            foreach (DateTime time in times.Distinct()) Reading(device, time, perHour * Hours(new DateTime(2000, 1, 1), time));
+        }
+
+        protected static decimal Hours(DateTime from, DateTime to)
+        {
+            return (decimal)(to - from).TotalHours;
         }
 
         protected static void Water(DateTime time, decimal? value)

@@ -34,7 +34,7 @@ namespace MelbeVel.Controllers.api
                     // Devices are selected by name: only names containing "空调" are included.
                     List<device_info> all = bll_info.GetModelList("").Where(x => x.DeviceName.Contains("空调")).ToList();
 
-                    // Every period below queries only the current month's table.
+                    // Every window below is read from the month table of its start.
                     string StrToy = DateTime.Now.ToString("yyyyMM");//本月
 
                     if (date == "日")
@@ -73,7 +73,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in all)
                             {
                                 //实时电  功率
-                                List<electricity_data> ztotal = bll.GetModelListDate("", StrToy).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
+                                List<electricity_data> ztotal = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
                                 foreach (var item1 in ztotal)
                                 {
                                     all_total += item1.P;//总计量相加
@@ -94,8 +94,8 @@ namespace MelbeVel.Controllers.api
                         for (int i = 0; i < 6; i++)
                         {
                             DataServer.api.air_conditionerData air_conditionerData = new DataServer.api.air_conditionerData();
-                            // Days that fall in the previous month are queried from this month's
-                            // table only.
+                            // Days that fall in the previous month are queried from that month's
+                            // table.
                             string time = DateTime.Now.AddDays(-i).ToString("dd号");//当前日期
                             air_conditionerData.time = time;
                             string stime = DateTime.Now.AddDays(-i).ToString("yyyy-MM-dd");//当天起始时间
@@ -110,7 +110,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in all)
                             {
                                 //实时电  功率
-                                List<electricity_data> ztotal = bll.GetModelListDate("", StrToy).Where(x => x.DeviceId == item.DeviceId).Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
+                                List<electricity_data> ztotal = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                 foreach (var item1 in ztotal)
                                 {
                                     all_total += item1.P;//总计量相加
@@ -142,7 +142,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in all)
                             {
                                 //实时电  功率
-                                List<electricity_data> allss = bll.GetModelListDate("", StrToy).Where(x => x.DeviceId == item.DeviceId).ToList();
+                                List<electricity_data> allss = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();
                                 List<electricity_data> ztotal = allss.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                 foreach (var item1 in ztotal)
                                 {

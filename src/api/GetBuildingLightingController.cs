@@ -85,14 +85,14 @@ namespace MelbeVel.Controllers.api
                 b1.BuildingName = "科技馆";
                 // If no lighting device matches this building, the loop never runs and
                 // BuildingValue keeps its default while the entry is still added.
+                decimal value = 0;
+                // Because the sum is nullable, a single null P makes it null, and it stays
+                // null for the rest of the loop.
+                decimal? dis = value;
                 foreach (var item in caiji)
                 {
                     //根据日期
-                    var list = bll.GetModelListDate("", tableName).Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
-                    decimal value = 0;
-                    // Because the sum is nullable, a single null P makes it null, and it stays
-                    // null for the rest of the loop.
-                    decimal? dis = value;
+                    var list = bll.GetModelListDate("", tableName).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                     foreach (var itemw in list.ToList()) {
                         dis += itemw.P;
                     }
@@ -104,12 +104,12 @@ namespace MelbeVel.Controllers.api
 
                 building_lightingData b2 = new building_lightingData();
                 b2.BuildingName = "少年宫";
+                value = 0;
+                dis = value;
                 foreach (var item in caiji2)
                 {
                     //根据日期
-                    var list = bll.GetModelListDate("", tableName).Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
-                    decimal value = 0;
-                    decimal? dis = value;
+                    var list = bll.GetModelListDate("", tableName).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                     foreach (var itemw in list.ToList())
                     {
                         dis += itemw.P;
@@ -120,12 +120,12 @@ namespace MelbeVel.Controllers.api
 
                 building_lightingData b3 = new building_lightingData();
                 b3.BuildingName = "图书馆";
+                value = 0;
+                dis = value;
                 foreach (var item in caiji3)
                 {
                     //根据日期
-                    var list = bll.GetModelListDate("", tableName).Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
-                    decimal value = 0;
-                    decimal? dis = value;
+                    var list = bll.GetModelListDate("", tableName).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                     foreach (var itemw in list.ToList())
                     {
                         dis += itemw.P;

@@ -48,8 +48,8 @@ namespace MelbeVel.Controllers.api
                     {
                         // In day mode, slot i runs from the top of the hour i hours back to one
                         // hour earlier. Example: at 14:25, i=0 uses 13:00 to 14:00 with label
-                        // "14:00", and i=5 uses 08:00 to 09:00. Both readings are looked up in the
-                        // current month's table only.
+                        // "14:00", and i=5 uses 08:00 to 09:00. Each reading is looked up in the
+                        // month table of its own hour.
                         for (int i = 0; i < 6; i++)
                         {
                             // DateTime.Now is read again on every pass. If a request straddles an
@@ -76,7 +76,7 @@ namespace MelbeVel.Controllers.api
                                 // Matching needs EntireTime to equal the whole-hour timestamp
                                 // exactly, so readings stored at other minutes or seconds are
                                 // never picked up.
-                                var electricity = bll.GetModelListDate("", aid).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                                var electricity = bll.GetModelListDate("", Convert.ToDateTime(ztime).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                                 foreach (var item1 in electricity)
                                 {
                                     hotSum = hotSum + item1.EH;
@@ -86,7 +86,7 @@ namespace MelbeVel.Controllers.api
                             var names1 = device_info.Where(x => x.DeviceName.Contains("地源侧循环泵")).ToList();
                             foreach (var item in names1)
                             {
-                                var electricity = bll.GetModelListDate("", aid).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                                var electricity = bll.GetModelListDate("", Convert.ToDateTime(ztime).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                                 foreach (var item1 in electricity)
                                 {
                                     hotSum1 = hotSum1 + item1.EH;
@@ -96,7 +96,7 @@ namespace MelbeVel.Controllers.api
                             var names2 = device_info.Where(x => x.DeviceName.Contains("主机控制柜")).ToList();
                             foreach (var item in names2)
                             {
-                                var electricity = bll.GetModelListDate("", aid).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                                var electricity = bll.GetModelListDate("", Convert.ToDateTime(ztime).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                                 foreach (var item1 in electricity)
                                 {
                                     hotSum2 = hotSum2 + item1.EH;
@@ -105,7 +105,7 @@ namespace MelbeVel.Controllers.api
                             decimal? hotSum3 = 0;
                             foreach (var item in names)
                             {
-                                var electricity = bll.GetModelListDate("", aid).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                                var electricity = bll.GetModelListDate("", Convert.ToDateTime(stime).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                                 foreach (var item1 in electricity)
                                 {
                                     hotSum3 = hotSum3 + item1.EH;
@@ -115,7 +115,7 @@ namespace MelbeVel.Controllers.api
                             var names4 = device_info.Where(x => x.DeviceName.Contains("地源侧循环泵")).ToList();
                             foreach (var item in names4)
                             {
-                                var electricity = bll.GetModelListDate("", aid).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                                var electricity = bll.GetModelListDate("", Convert.ToDateTime(stime).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                                 foreach (var item1 in electricity)
                                 {
                                     hotSum4 = hotSum4 + item1.EH;
@@ -125,7 +125,7 @@ namespace MelbeVel.Controllers.api
                             var names5 = device_info.Where(x => x.DeviceName.Contains("主机控制柜")).ToList();
                             foreach (var item in names5)
                             {
-                                var electricity = bll.GetModelListDate("", aid).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                                var electricity = bll.GetModelListDate("", Convert.ToDateTime(stime).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                                 foreach (var item1 in electricity)
                                 {
                                     hotSum5 = hotSum5 + item1.EH;
@@ -151,12 +151,13 @@ namespace MelbeVel.Controllers.api
                     {
                         // In month mode, slot i covers one day. For i=0 the end is the current top
                         // of the hour, so today is partial. For other values of i the end is
-                        // midnight of that day. The start is always midnight of the day before.
+                        // midnight at the end of that day. The start is always midnight at its
+                        // start.
                         for (int i = 0; i < 6; i++)
                         {
                             var timenow = DateTime.Now;
-                            // aid is reassigned on every pass, and the end readings of this slot
-                            // are read from this table.
+                            // aid is reassigned on every pass, and again to the month of ztime,
+                            // whose table the end readings of this slot are read from.
                             aid = timenow.AddDays(-i).ToString("yyyMM");
                             bool flag_data1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + aid);
                             if (!flag_data1)
@@ -171,13 +172,14 @@ namespace MelbeVel.Controllers.api
                             }
                             else
                             {
-                                ztime = timenow.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                ztime = timenow.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                             }
-                            string stime = timenow.AddDays(-(i + 1)).ToString("yyyy-MM-dd 00:00:00");
+                            aid = Convert.ToDateTime(ztime).ToString("yyyyMM");
+                            string stime = timenow.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
                             // The start day can fall in the month before the end day, for example
                             // when the end day is the 1st. So the start readings come from aid2's
                             // table, which is created if it is missing.
-                            string aid2 = timenow.AddDays(-(i + 1)).ToString("yyyyMM");
+                            string aid2 = timenow.AddDays(-i).ToString("yyyyMM");
                             bool flag_data2 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + aid2);
                             if (!flag_data2)
                             {
@@ -258,9 +260,8 @@ namespace MelbeVel.Controllers.api
                     else if (date == "年")
                     {
                         // In year mode, slot i covers one month. The end reading is the current
-                        // hour for i=0. Otherwise it is midnight of the last day of the month i
-                        // months back. The start is midnight of the last day of the month before
-                        // that.
+                        // hour for i=0. Otherwise it is midnight of the 1st of the month after the
+                        // month i months back. The start is midnight of the 1st of month i.
                         for (int i = 0; i < 6; i++)
                         {
                             var timenow = DateTime.Now;
@@ -278,15 +279,15 @@ namespace MelbeVel.Controllers.api
                             }
                             else
                             {
-                                // The first day of the following month minus one day gives the
-                                // last day of month i, whatever its length. At midnight, HH prints
-                                // 00.
+                                // The first day of the following month ends month i, whatever its
+                                // length. At midnight, HH prints 00.
                                 var time = Convert.ToDateTime(timenow.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00"));
-                                ztime = time.AddDays(-1).ToString("yyyy-MM-dd HH:00:00");
+                                ztime = time.ToString("yyyy-MM-dd HH:00:00");
                             }
-                            // The day before the 1st of month i is the last day of the previous
-                            // month, and aid2 takes that month's table.
-                            string stime = Convert.ToDateTime(timenow.AddMonths(-i).ToString("yyyy-MM-01 00:00:00")).AddDays(-1).ToString("yyyy-MM-dd HH:00:00");
+                            aid = Convert.ToDateTime(ztime).ToString("yyyyMM");
+                            // The 1st of month i starts the slot, and aid2 takes that month's
+                            // table.
+                            string stime = Convert.ToDateTime(timenow.AddMonths(-i).ToString("yyyy-MM-01 00:00:00")).ToString("yyyy-MM-dd HH:00:00");
                             string aid2 = Convert.ToDateTime(stime).ToString("yyyyMM");
                             bool flag_data2 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + aid2);
                             if (!flag_data2)

@@ -69,9 +69,9 @@ namespace MelbeVel.Controllers.api
                             // filtering.
                             var model = bll.GetModelListDate("", tableNmae).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             cell_rankingData data = new cell_rankingData();
-                            decimal? kc = 0;
+                            decimal? kc = null;
                             // If several rows match, the last one wins; readings are not summed.
-                            // With no rows, kc stays 0.
+                            // With no rows, kc stays null.
                             foreach (var dItem in model)
                             {
                                 // CellName is only set when a reading exists, so a device with no
@@ -80,9 +80,9 @@ namespace MelbeVel.Controllers.api
                                 kc = dItem.EH;
                             }
                             var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
-                            // A missing start reading leaves kc2 at 0, so the full cumulative
-                            // value counts as usage.
-                            decimal? kc2 = 0;
+                            // A missing start reading leaves kc2 null, so EH is null and the
+                            // device sorts last.
+                            decimal? kc2 = null;
                             foreach (var dItem in model2)
                             {
                                 data.CellName = item.DeviceName;
@@ -122,15 +122,15 @@ namespace MelbeVel.Controllers.api
                         {
                             var model = bll.GetModelListDate("", tableNmae).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             cell_rankingData data = new cell_rankingData();
-                            // Takes the last matching row, defaulting to 0 when there are no rows.
-                            decimal? kc = 0;
+                            // Takes the last matching row, defaulting to null when there are no rows.
+                            decimal? kc = null;
                             foreach (var dItem in model)
                             {
                                 data.CellName = item.DeviceName;
                                 kc = dItem.EH;
                             }
                             var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
-                            decimal? kc2 = 0;
+                            decimal? kc2 = null;
                             foreach (var dItem in model2)
                             {
                                 data.CellName = item.DeviceName;
@@ -164,14 +164,14 @@ namespace MelbeVel.Controllers.api
                         {
                             var model = bll.GetModelListDate("", tableNmae).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             cell_rankingData data = new cell_rankingData();
-                            decimal? kc = 0;
+                            decimal? kc = null;
                             foreach (var dItem in model)
                             {
                                 data.CellName = item.DeviceName;
                                 kc = dItem.EH;
                             }
                             var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
-                            decimal? kc2 = 0;
+                            decimal? kc2 = null;
                             foreach (var dItem in model2)
                             {
                                 data.CellName = item.DeviceName;

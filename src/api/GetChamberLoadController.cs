@@ -40,8 +40,7 @@ namespace MelbeVel.Controllers.api
                         // this room. The list is read once per request and reused for every slot.
                         List<device_info> device_info_list = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆一楼").ToList();
 
-                        // Taken once at the start, so every slot in this request reads from the
-                        // same yyyyMM value even when a window lies in an earlier month.
+                        // The current month; each slot reads the month table of its own window.
                         string month = DateTime.Now.ToString("yyyyMM");
 
                         #region  日数据
@@ -81,7 +80,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
+                                    List<electricity_data> data = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
                                     foreach (var data_item in data)
                                     {
                                         // Adding a null P to a decimal? gives null, and it stays
@@ -122,7 +121,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
+                                    List<electricity_data> data = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
                                     // The bounds are built in yyyy-MM-dd HH:mm:ss form and parsed
                                     // back with Convert.ToDateTime, which reads them with the
                                     // current culture.
@@ -161,7 +160,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
+                                    List<electricity_data> data = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();//年数据
                                     foreach (var data_item in data_list)
                                     {
@@ -212,7 +211,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
+                                    List<electricity_data> data = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
                                     foreach (var data_item in data)
                                     {
                                         total_int = total_int + data_item.P;
@@ -243,7 +242,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
+                                    List<electricity_data> data = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                     foreach (var data_item in data_list)
                                     {
@@ -275,7 +274,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
+                                    List<electricity_data> data = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();//年数据
                                     foreach (var data_item in data_list)
                                     {
@@ -324,7 +323,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
+                                    List<electricity_data> data = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
                                     foreach (var data_item in data)
                                     {
                                         total_int = total_int + data_item.P;
@@ -355,7 +354,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
+                                    List<electricity_data> data = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                     foreach (var data_item in data_list)
                                     {
@@ -387,7 +386,7 @@ namespace MelbeVel.Controllers.api
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
-                                    List<electricity_data> data = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
+                                    List<electricity_data> data = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();//月数据
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();//年数据
                                     foreach (var data_item in data_list)
                                     {

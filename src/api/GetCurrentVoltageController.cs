@@ -36,8 +36,7 @@ namespace MelbeVel.Controllers.api
                 // throws here and is reported as 500.
                 if (!string.IsNullOrEmpty(room.type) && !string.IsNullOrEmpty(room.name))
                 {
-                    // The table suffix is taken from the current month, so all six hourly windows
-                    // are read from this month's table.
+                    // Each hourly window is read from the month table of its start hour.
                     string month = DateTime.Now.ToString("yyyyMM");
                     if (room.type == "电流")
                     {
@@ -58,7 +57,7 @@ namespace MelbeVel.Controllers.api
                             // A/B/C values stay at their defaults.
                             foreach (var aroom in roomlist)
                             {
-                                var zhs = bll.GetModelListDate("", month).Where(x => x.DeviceId == aroom.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
+                                var zhs = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == aroom.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                                 foreach (var item in zhs)
                                 {
                                     // Every matching row overwrites the previous one, so the slot
@@ -90,7 +89,7 @@ namespace MelbeVel.Controllers.api
                             {
                                 // The query matches the current branch; only the fields copied
                                 // differ.
-                                var zhs = bll.GetModelListDate("", month).Where(x => x.DeviceId == aroom.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
+                                var zhs = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == aroom.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                                 foreach (var item in zhs)
                                 {
                                     model.A = item.Ua;

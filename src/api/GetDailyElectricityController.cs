@@ -21,8 +21,8 @@ namespace MelbeVel.Controllers.api
         electricity_data bll = new electricity_data();
         /// <summary>
         /// Returns one record for devices on floor "科技馆负一层地源热泵". CurrentDate is the EH total at the
-        /// current hour minus the EH total at 00:00 one day back. YesterDay is that 00:00 total
-        /// minus the 00:00 total two days back.
+        /// current hour minus the EH total at today's 00:00. YesterDay is that 00:00 total minus
+        /// the 00:00 total one day back.
         /// </summary>
         public HttpResponseMessage Get()
         {
@@ -50,8 +50,8 @@ namespace MelbeVel.Controllers.api
                 // This matches only the row stamped exactly at the start of the current hour,
                 // because the comparisons below use equality, not a range.
                 string date = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                string dates = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd 00:00:00") + "";
-                string datez = DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd 00:00:00") + "";
+                string dates = DateTime.Now.ToString("yyyy-MM-dd 00:00:00") + "";
+                string datez = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd 00:00:00") + "";
                 var allList = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
                 // The totals start at 0 rather than null. Any null EH makes the total null, and it
                 // stays null for the rest of the sum.
@@ -65,7 +65,7 @@ namespace MelbeVel.Controllers.api
                     {
                         decimaryl = decimaryl + item.EH;
                     }
-                    var zhss = bll.GetModelListDate("", lastmonth).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(dates)).ToList();
+                    var zhss = bll.GetModelListDate("", month).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(dates)).ToList();
                     foreach (var items in zhss)
                     {
                         decimaryls = decimaryls + items.EH;
@@ -77,8 +77,8 @@ namespace MelbeVel.Controllers.api
                     }
                 }
                 daily_electricityData model = new daily_electricityData();
-                // Example: if the hour total is 1250, the 00:00 total one day back is 1100 and the
-                // total two days back is 980, then CurrentDate = 150 and YesterDay = 120.
+                // Example: if the hour total is 1250, today's 00:00 total is 1100 and the total one
+                // day back is 980, then CurrentDate = 150 and YesterDay = 120.
                 model.CurrentDate = decimaryl - decimaryls;
                 model.YesterDay = decimaryls - decimarylz;
                 list.Add(model);

@@ -48,7 +48,7 @@ namespace MelbeVel.Controllers.api
                         decimal? indd = default(decimal);
                         foreach (var aitem in roomList)
                         {
-                            var zhs = bll.GetModelListDate("", month).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
+                            var zhs = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                             foreach (var item in zhs)
                             {
                                 indd = indd + item.P;

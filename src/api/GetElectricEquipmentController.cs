@@ -44,7 +44,7 @@ namespace MelbeVel.Controllers.api
                 dateTime = dateTime.AddDays(-1);
                 string zdate = dateTime.ToString("yyyy-MM-dd 00:00:00");
                 dateTime = DateTime.Now;
-                string tableName1 = dateTime.ToString("yyyyMM");
+                string tableName1 = dateTime.AddDays(-1).ToString("yyyyMM");
                 bool isTrue1 = bll.IsExistsTable(dataServerName, "electricity_data_" + tableName1);
                 if (isTrue1 == false)
                 {
@@ -52,12 +52,14 @@ namespace MelbeVel.Controllers.api
                 }
 
                 List<device_info> lst = bll_info.GetModelList("");
-                // These are declared outside the loop, so a device with no matching row reuses the
-                // previous device's reading instead of zero.
+                // Reset for each device, so a device with no matching row gets a null value
+                // rather than the previous device's reading.
                 decimal? tadev = 0.0M;
                 decimal? ydev = 0.0M;
                 foreach (device_info item in lst)
                 {
+                    tadev = null;
+                    ydev = null;
                     electrical_rankingData data = new electrical_rankingData();
                     data.ElectricaName = item.DeviceName;
                     // Both month tables are loaded in full for every device, and these calls run

@@ -102,10 +102,8 @@ namespace MelbeVel.Controllers.api
 
 
                             electric_quantityData _data = new electric_quantityData();
-                            // The label is taken from a fresh DateTime.Now rather than dt. It
-                            // therefore matches jdate unless the clock passes an hour boundary
-                            // during the request.
-                            _data.time = DateTime.Now.AddHours(-i).ToString("HH:00");
+                            // The label is taken from dt, so it names the hour of jdate.
+                            _data.time = dt.AddHours(-i).ToString("HH:00");
                             _data.EH = jsum-ssum;
 
                             _list.Add(_data);
@@ -118,29 +116,29 @@ namespace MelbeVel.Controllers.api
                         {
                             string jdate=string.Empty;
                             // The current day ends at the current whole hour, so today's bucket
-                            // covers consumption so far. Earlier days end at their own midnight.
+                            // covers consumption so far. Earlier days end at the next midnight.
                             if (i == 0)
                             {
                                 jdate=dt.AddDays(-i).ToString("yyyy-MM-dd HH:00:00");
                             }
                             else
                             {
-                                jdate=dt.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                jdate=dt.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                             }
 
 
-                            string jindex = dt.AddDays(-i).ToString("yyyyMM");
+                            string jindex = Convert.ToDateTime(jdate).ToString("yyyyMM");
                             var table1 = bll.IsExistsTable(_dataBase, "electricity_data_" + jindex);
                             if (!table1)
                             {
                                 bll.CreateTable(jindex);
                             }
 
-                            // The subtracted point is always midnight of the day before day i. Day
-                            // i=0 therefore runs from yesterday 00:00 to the current hour.
-                            string sdate = dt.AddDays(-(i+1)).ToString("yyyy-MM-dd 00:00:00");
+                            // The subtracted point is midnight at the start of day i. Day i=0
+                            // therefore runs from today 00:00 to the current hour.
+                            string sdate = dt.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
 
-                            string sindex = dt.AddDays(-(i+1)).ToString("yyyyMM");
+                            string sindex = dt.AddDays(-i).ToString("yyyyMM");
                             var table2 = bll.IsExistsTable(_dataBase, "electricity_data_" + sindex);
                             if (!table2)
                             {
@@ -169,7 +167,7 @@ namespace MelbeVel.Controllers.api
 
 
                             electric_quantityData _data = new electric_quantityData();
-                            _data.time = DateTime.Now.AddDays(-i).ToString("dd号");
+                            _data.time = dt.AddDays(-i).ToString("dd号");
                             _data.EH = jsum - ssum;
 
                             _list.Add(_data);
@@ -178,9 +176,9 @@ namespace MelbeVel.Controllers.api
                     }
                     else if (date == "年")
                     {
-                        // Each monthly bucket ends at the last day of the month i-1 back, at
-                        // 00:00. It starts at the last day of the month i back, at 00:00. For i=0
-                        // the end is the current whole hour instead.
+                        // Each monthly bucket ends at the 1st of the month i-1 back, at 00:00.
+                        // It starts at the 1st of the month i back, at 00:00. For i=0 the end is
+                        // the current whole hour instead.
                         for (int i = 0; i < 6; i++)
                         {
 
@@ -192,10 +190,9 @@ namespace MelbeVel.Controllers.api
                             }
                             else
                             {
-                                // Moving forward i-1 months, going to the 1st and then back one
-                                // day gives the last day of the month i back. For i=1, that is the
-                                // last day of the previous month.
-                                jdate = Convert.ToDateTime(dt.AddMonths(-i+1).ToString("yyyy-MM-01 00:00:00")).AddDays(-1);
+                                // Moving forward i-1 months and going to the 1st gives the end of
+                                // the month i back. For i=1, that is the 1st of this month.
+                                jdate = Convert.ToDateTime(dt.AddMonths(-i+1).ToString("yyyy-MM-01 00:00:00"));
                             }
                             var jindex = jdate.ToString("yyyyMM");
                             var table1 = bll.IsExistsTable(_dataBase, "electricity_data_" + jindex);
@@ -203,7 +200,7 @@ namespace MelbeVel.Controllers.api
                             {
                                 bll.CreateTable(jindex);
                             }
-                            var sdate = Convert.ToDateTime(dt.AddMonths(-i).ToString("yyyy-MM-01 00:00:00")).AddDays(-1);
+                            var sdate = Convert.ToDateTime(dt.AddMonths(-i).ToString("yyyy-MM-01 00:00:00"));
                             var sindex = sdate.ToString("yyyyMM");
                             var table2 = bll.IsExistsTable(_dataBase, "electricity_data_" + sindex);
                             if (!table2)
@@ -232,9 +229,8 @@ namespace MelbeVel.Controllers.api
 
 
                             electric_quantityData _data = new electric_quantityData();
-                            // The label comes from jdate, so for i>=1 it names the month whose
-                            // last day ends the bucket.
-                            _data.time = jdate.ToString("MM月");
+                            // The label comes from sdate, the month the bucket covers.
+                            _data.time = sdate.ToString("MM月");
                             _data.EH = jsum - ssum;
 
                             _list.Add(_data);

@@ -67,7 +67,7 @@ namespace MelbeVel.Controllers.api
                 // the current hour.
                 string zDateDay = datenow_day.ToString("yyyy-MM-dd 00:00:00");
 
-                string zDate = datenow.ToString("yyyyMM");
+                string zDate = datenow_day.ToString("yyyyMM");
                 //判断电表数据Jtime表是否存在如果不存在则创建
                 bool electricity_dataIsexistsday = bll.IsExistsTable(dataBaseName, "electricity_data_" + zDate);
                 if (!electricity_dataIsexistsday)
@@ -101,7 +101,7 @@ namespace MelbeVel.Controllers.api
                         sumt_zdyi = sumt_zdyi + bitem.EH;
                     }
                     //前天读数
-                    var datat_qdy = bll.GetModelListDate("", jDate).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(qDateDay)).ToList();
+                    var datat_qdy = bll.GetModelListDate("", Convert.ToDateTime(qDateDay).ToString("yyyyMM")).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(qDateDay)).ToList();
                     foreach (var bitem in datat_qdy)
                     {
                         sumt_qdyi = sumt_qdyi + bitem.EH;
@@ -127,7 +127,7 @@ namespace MelbeVel.Controllers.api
                 // first of the previous month.
                 string zmdate = datenow_day.ToString("yyyy-MM-01 00:00:00");
 
-                string zDateMonthDay = datenow.ToString("yyyyMM");
+                string zDateMonthDay = datenow_day.ToString("yyyyMM");
                 bool _zdatedayMonth = bll.IsExistsTable(dataBaseName, "electricity_data_" + zDateMonthDay);
                 if (!_zdatedayMonth)
                 {

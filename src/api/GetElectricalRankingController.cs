@@ -46,13 +46,11 @@ namespace MelbeVel.Controllers.api
 
                 dateTime = DateTime.Now;
                 dateTime=dateTime.AddDays(-1);
-                // Midnight at the start of yesterday. Early in a month this date falls in the
-                // previous month, yet it is still read from the current month's table.
+                // Midnight at the start of yesterday. On the first of a month this date falls in
+                // the previous month, so it is read from yesterday's month table.
                 string zdate = dateTime.ToString("yyyy-MM-dd 00:00:00");
                 dateTime = DateTime.Now;
-                // Formatted from DateTime.Now, so this is the same month as tableName and the
-                // check repeats the one above.
-                string tableName1 = dateTime.ToString("yyyyMM");
+                string tableName1 = dateTime.AddDays(-1).ToString("yyyyMM");
                 bool isTrue1 = bll.IsExistsTable(dataServerName, "electricity_data_" + tableName1);
                 if (isTrue1 == false)
                 {

@@ -104,9 +104,8 @@ namespace MelbeVel.Controllers.api
 
 
                             energy_trendData _data = new energy_trendData();
-                            // The label uses a fresh DateTime.Now rather than dt. It can drift by
-                            // one hour if the clock passes an hour boundary during the request.
-                            _data.time = DateTime.Now.AddHours(-i).ToString("HH:00");
+                            // The label uses dt, so it names the hour of jdate.
+                            _data.time = dt.AddHours(-i).ToString("HH:00");
                             _data.EH = jsum - ssum;
 
                             _list.Add(_data);
@@ -119,28 +118,28 @@ namespace MelbeVel.Controllers.api
                         {
                             string jdate = string.Empty;
                             // Today's bucket ends at the current whole hour. Earlier days end at
-                            // their own midnight.
+                            // the next midnight.
                             if (i == 0)
                             {
                                 jdate = dt.AddDays(-i).ToString("yyyy-MM-dd HH:00:00");
                             }
                             else
                             {
-                                jdate = dt.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                jdate = dt.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                             }
 
-                            string jindex = dt.AddDays(-i).ToString("yyyyMM");
+                            string jindex = Convert.ToDateTime(jdate).ToString("yyyyMM");
                             var table1 = bll.IsExistsTable(_dataBase, "electricity_data_" + jindex);
                             if (!table1)
                             {
                                 bll.CreateTable(jindex);
                             }
 
-                            // The start point is always midnight of the day before day i. For i=0
-                            // the bucket spans yesterday 00:00 to the current hour.
-                            string sdate = dt.AddDays(-(i + 1)).ToString("yyyy-MM-dd 00:00:00");
+                            // The start point is midnight at the start of day i. For i=0 the
+                            // bucket spans today 00:00 to the current hour.
+                            string sdate = dt.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
 
-                            string sindex = dt.AddDays(-(i + 1)).ToString("yyyyMM");
+                            string sindex = dt.AddDays(-i).ToString("yyyyMM");
                             var table2 = bll.IsExistsTable(_dataBase, "electricity_data_" + sindex);
                             if (!table2)
                             {
@@ -179,7 +178,7 @@ namespace MelbeVel.Controllers.api
 
 
                             energy_trendData _data = new energy_trendData();
-                            _data.time = DateTime.Now.AddDays(-i).ToString("dd号");
+                            _data.time = dt.AddDays(-i).ToString("dd号");
                             _data.EH = jsum - ssum;
 
                             _list.Add(_data);
@@ -188,9 +187,9 @@ namespace MelbeVel.Controllers.api
                     }
                     else if (date == "年")
                     {
-                        // Each monthly bucket runs from the last day of the month i back at 00:00
-                        // to the last day of the month i-1 back at 00:00. For i=0 it runs to the
-                        // current whole hour instead.
+                        // Each monthly bucket runs from the 1st of the month i back at 00:00 to
+                        // the 1st of the month i-1 back at 00:00. For i=0 it runs to the current
+                        // whole hour instead.
                         for (int i = 0; i < 6; i++)
                         {
                             DateTime jdate;
@@ -202,11 +201,11 @@ namespace MelbeVel.Controllers.api
                             }
                             else 
                             {
-                                // First of the month i-1 ahead of the target, then minus one day.
-                                // For i=2, this is the last day of the month two back.
+                                // First of the month i-1 ahead of the target. For i=2, this is the
+                                // 1st of last month, where the month two back ends.
                                 var temp = dt.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
 
-                                jdate =Convert.ToDateTime(temp).AddDays(-1);
+                                jdate =Convert.ToDateTime(temp);
                             }
                             var jindex =jdate.ToString("yyyyMM");
 
@@ -215,11 +214,11 @@ namespace MelbeVel.Controllers.api
                             {
                                 bll.CreateTable(jindex);
                             }
-                            // The start of each monthly bucket is the last day of the month i
-                            // back, at 00:00.
+                            // The start of each monthly bucket is the 1st of the month i back, at
+                            // 00:00.
                             var temp1 = dt.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
 
-                            var sdate =Convert.ToDateTime(temp1).AddDays(-1);
+                            var sdate =Convert.ToDateTime(temp1);
 
                             var sindex = sdate.ToString("yyyyMM");
                             var table2 = bll.IsExistsTable(_dataBase, "electricity_data_" + sindex);
@@ -252,9 +251,8 @@ namespace MelbeVel.Controllers.api
 
 
                             energy_trendData _data = new energy_trendData();
-                            // The label comes from jdate, so for i>=1 it names the month whose
-                            // last day closes the bucket.
-                            _data.time = jdate.ToString("MM月");
+                            // The label comes from sdate, the month the bucket covers.
+                            _data.time = sdate.ToString("MM月");
                             _data.EH = jsum - ssum;
 
                             _list.Add(_data);

@@ -92,11 +92,10 @@ namespace MelbeVel.Controllers.api
                         DateTime todate = DateTime.Now;
                         string todate_dian = Convert.ToDateTime(todate.ToString("yyyy-MM-dd HH:00:00")).ToString("yyyy-MM-dd HH:00:00");
 
-                        DateTime syeardate = todate.AddMonths(-1);
-                        // This is the last day of the month two months back. For a request in May,
-                        // AddMonths(-1) gives April, its first day minus one day is 31 March, and
-                        // the table read is the March one.
-                        string prevprevmonthdate_dian = Convert.ToDateTime(syeardate.ToString("yyyy-MM-01 00:00:00")).AddDays(-1).ToString("yyyy-MM-dd 00:00:00");
+                        DateTime syeardate = todate;
+                        // This is midnight on the first day of this month. For a request in May,
+                        // it is 1 May, and the table read is the May one.
+                        string prevprevmonthdate_dian = Convert.ToDateTime(syeardate.ToString("yyyy-MM-01 00:00:00")).ToString("yyyy-MM-dd 00:00:00");
 
                         #region 建表
                         DateTime je_1 = Convert.ToDateTime(todate_dian);

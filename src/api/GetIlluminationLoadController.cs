@@ -106,8 +106,8 @@ namespace MelbeVel.Controllers.api
 
                         //昨日时间
                         DateTime sdate1 = date_date1.AddDays(-1).AddHours(-i);
-                        // This is the same hour one day earlier. It is still read from the current
-                        // month's table only, so on the 1st it finds no rows and YearDay stays 0.
+                        // This is the same hour one day earlier, read from the month table it falls
+                        // in.
                         DateTime edate1 = date_date1.AddDays(-1).AddHours(-i + 1);
                         // The sums start at 0 rather than null. If they started at null, adding a
                         // nullable P would keep them null.
@@ -122,10 +122,10 @@ namespace MelbeVel.Controllers.api
 
 
                             //今日数据
-                            List<DataServer.Model.electricity_data> a = bll.GetModelListDate("", date_).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
+                            List<DataServer.Model.electricity_data> a = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
 
                             //昨日数据
-                            List<DataServer.Model.electricity_data> a1 = bll.GetModelListDate("", date_).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate1 && x.EntireTime < edate1).ToList();
+                            List<DataServer.Model.electricity_data> a1 = bll.GetModelListDate("", sdate1.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate1 && x.EntireTime < edate1).ToList();
 
                             foreach (var t in a)
                             {
@@ -184,17 +184,16 @@ namespace MelbeVel.Controllers.api
                         decimal P = 0;
                         decimal? ToDay = P;
                         decimal? YearDay = P;
-                        // Only the current month's table is read. Days here that fall in an
-                        // earlier month, and every same-day-last-month window, find no rows and
-                        // sum to 0.
+                        // Each day is read from its own month's table, and the same day last month
+                        // from that month's table.
                         foreach (var item in Lighting)
                         {
                             //名单数据
-                            List<DataServer.Model.electricity_data> a2 = bll.GetModelListDate("", date_).Where(x => x.DeviceId == item.DeviceId).ToList();
+                            List<DataServer.Model.electricity_data> a2 = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();
                             //今日数据
                             List<DataServer.Model.electricity_data> a = a2.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                             //上月同日数据
-                            List<DataServer.Model.electricity_data> a1 = a2.Where(x => x.EntireTime >= Convert.ToDateTime(sdate1) && x.EntireTime < Convert.ToDateTime(edate1)).ToList();
+                            List<DataServer.Model.electricity_data> a1 = bll.GetModelListDate("", Convert.ToDateTime(sdate1).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate1) && x.EntireTime < Convert.ToDateTime(edate1)).ToList();
                             foreach (var t in a)
                             {
 

@@ -65,7 +65,7 @@ namespace MelbeVel.Controllers.api
                             {
 
                                 //今日数据
-                                List<DataServer.Model.electricity_data> a = bll.GetModelListDate("", date_).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
+                                List<DataServer.Model.electricity_data> a = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
 
 
                                 foreach (var t in a)
@@ -86,8 +86,8 @@ namespace MelbeVel.Controllers.api
                     }
                     else if (date == "月")
                     {
-                        // This mode covers six daily windows going back from today. Days in the
-                        // previous month read the current month's table and so sum to 0.
+                        // This mode covers six daily windows going back from today. Each day reads
+                        // the month table it falls in.
                         for (int i = 0; i < 6; i++)
                         {
                             DataServer.api.lighting_loadData time_data = new DataServer.api.lighting_loadData();
@@ -101,7 +101,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in Lighting)
                             {
                                 //本月数据
-                                List<DataServer.Model.electricity_data> a2 = bll.GetModelListDate("", date_).Where(x => x.DeviceId == item.DeviceId).ToList();
+                                List<DataServer.Model.electricity_data> a2 = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();
                                 //今日数据
                                 List<DataServer.Model.electricity_data> a = a2.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
 
@@ -124,8 +124,8 @@ namespace MelbeVel.Controllers.api
                     else if (date == "年")
                     {
 
-                        // This mode covers six monthly windows, but every month reads the current
-                        // month's table. Only i = 0 can have rows, and earlier months give 0.
+                        // This mode covers six monthly windows, each read from its own month's
+                        // table.
                         for (int i = 0; i < 6; i++)
                         {
                             DataServer.api.lighting_loadData time_data = new DataServer.api.lighting_loadData();
@@ -138,7 +138,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in Lighting)
                             {
                                 //本月数据
-                                List<DataServer.Model.electricity_data> a2 = bll.GetModelListDate("", date_).Where(x => x.DeviceId == item.DeviceId).ToList();
+                                List<DataServer.Model.electricity_data> a2 = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId).ToList();
                                 //当月数据
                                 List<DataServer.Model.electricity_data> a = a2.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
 

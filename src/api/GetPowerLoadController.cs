@@ -42,8 +42,8 @@ namespace MelbeVel.Controllers.api
 
                     string sdate = "";
                     string edate = "";
-                    // Readings are fetched only from the current month's set (yyyyMM), so buckets
-                    // reaching into earlier months find no rows there.
+                    // Each bucket reads the month table (yyyyMM) of its start; no bucket spans two
+                    // months.
                     string currDate = DateTime.Now.ToString("yyyyMM");
                     if (date == "日")
                     {
@@ -78,7 +78,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in device_Infos)
                             {
                                 //获取每个时间所有柜体的数据
-                                var electric = bll.GetModelListDate("", currDate).ToList()
+                                var electric = bll.GetModelListDate("", sdateTime.ToString("yyyyMM")).ToList()
                                     .Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdateTime && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                 foreach (var item1 in electric)
                                 {
@@ -108,7 +108,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in device_Infos)
                             {
                                 //获取每个时间所有柜体的数据
-                                var electric = bll.GetModelListDate("", currDate).ToList()
+                                var electric = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).ToList()
                                     .Where(x => x.DeviceId == item.DeviceId).ToList();
                                 var electric1 = electric.Where(x =>
                                 x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
@@ -136,7 +136,7 @@ namespace MelbeVel.Controllers.api
                             foreach (var item in device_Infos)
                             {
                                 //获取每个时间所有柜体的数据
-                                var electric = bll.GetModelListDate("", currDate).ToList()
+                                var electric = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).ToList()
                                 .Where(x => x.DeviceId == item.DeviceId).ToList();
                                 var electric1 = electric.Where(x =>
                                 x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();

@@ -109,10 +109,8 @@ namespace MelbeVel.Controllers.api
                                     }
                                 }
                                 var mo = new room_electricityData();
-                                // The label is taken from a fresh DateTime.Now rather than
-                                // nowtime. If the hour turns over during the request, the label
-                                // can be one hour off from the slot it names.
-                                mo.time = DateTime.Now.AddHours(-i).ToString("HH:00");
+                                // The label is taken from nowtime, so it names the slot's hour.
+                                mo.time = nowtime.AddHours(-i).ToString("HH:00");
                                 // The difference is negative if a meter reading went down, for
                                 // example after a meter reset.
                                 mo.EH = value - value1;
@@ -121,8 +119,8 @@ namespace MelbeVel.Controllers.api
                         }
                         else if (date == "月")
                         {
-                            // Daily mode, slot i = reading at midnight ending day now−i minus the
-                            // midnight reading one day earlier. Slot 0 instead uses the current
+                            // Daily mode, slot i = reading at the midnight ending day now−i minus
+                            // the midnight reading that starts it. Slot 0 instead uses the current
                             // hour as its end point, so today's figure covers midnight up to the
                             // start of this hour.
                             for (int i = 0; i < 6; i++)
@@ -136,18 +134,18 @@ namespace MelbeVel.Controllers.api
                                 }
                                 else
                                 {
-                                    jdate = nowtime.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                    jdate = nowtime.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                                 }
-                                string tb = nowtime.AddDays(-i).ToString("yyyyMM");
+                                string tb = Convert.ToDateTime(jdate).ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
                                 if (!obj)
                                 {
                                     bll.CreateTable(tb);
                                 }
-                                // Always midnight of the day before the slot's day, including for
+                                // Always midnight at the start of the slot's day, including for
                                 // slot 0.
-                                string sdate = nowtime.AddDays(-(i + 1)).ToString("yyyy-MM-dd 00:00:00");
-                                string tb1 = nowtime.AddDays(-(i + 1)).ToString("yyyyMM");
+                                string sdate = nowtime.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                string tb1 = nowtime.AddDays(-i).ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)
                                 {
@@ -171,20 +169,19 @@ namespace MelbeVel.Controllers.api
                                 }
                                 var mo = new room_electricityData();
                                 // The label is the day of the month of the slot. As in hourly
-                                // mode, it comes from a fresh DateTime.Now.
-                                mo.time = DateTime.Now.AddDays(-i).ToString("dd号");
+                                // mode, it comes from nowtime.
+                                mo.time = nowtime.AddDays(-i).ToString("dd号");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
                         }
                         else if (date == "年")
                         {
-                            // Monthly mode, slot i = reading at the last midnight inside month
-                            // now−i minus the last midnight of the month before. Slot 0 ends at
-                            // the current hour. For example, on the 15th at 10:40, slot 0 runs
-                            // from the last day of the previous month at 00:00 to the 15th at
-                            // 10:00. Slot 1 runs from the last day of the month two back to the
-                            // last day of the previous month.
+                            // Monthly mode, slot i = reading at the midnight ending month now−i
+                            // minus the midnight starting it. Slot 0 ends at the current hour. For
+                            // example, on the 15th at 10:40, slot 0 runs from the 1st at 00:00 to
+                            // the 15th at 10:00. Slot 1 runs from the 1st of the previous month to
+                            // the 1st of this month.
                             for (int i = 0; i < 6; i++)
                             {
                                 DateTime jdate;
@@ -195,15 +192,12 @@ namespace MelbeVel.Controllers.api
                                 }
                                 else
                                 {
-                                    // Takes the first day of the month after month now−i and steps
-                                    // back one day. This gives the last day of month now−i at
-                                    // 00:00, whatever that month's length.
+                                    // Takes the first day of the month after month now−i at 00:00,
+                                    // where month now−i ends, whatever its length.
                                     string jdate1 = nowtime.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
                                     DateTime jdate2 = Convert.ToDateTime(jdate1);
-                                    // AddDays(-1) on the first of a month lands on the last day of
-                                    // the previous month. Table tb is therefore the month the
-                                    // reading belongs to.
-                                    jdate = jdate2.AddDays(-1);
+                                    // Table tb is the month this reading belongs to.
+                                    jdate = jdate2;
                                 }
                                 string tb = jdate.ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
@@ -211,12 +205,11 @@ namespace MelbeVel.Controllers.api
                                 {
                                     bll.CreateTable(tb);
                                 }
-                                // The first of month now−i, less one day, is the last day of the
-                                // previous month at 00:00. It is the start reading for this slot
-                                // and is the same instant as the end reading of slot i+1.
+                                // The first of month now−i at 00:00 is the start reading for this
+                                // slot and is the same instant as the end reading of slot i+1.
                                 string sdate2 = nowtime.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
                                 DateTime sdate1 = Convert.ToDateTime(sdate2);
-                                DateTime sdate = sdate1.AddDays(-1);
+                                DateTime sdate = sdate1;
                                 // Usually a different month table from tb, so it has its own
                                 // existence check.
                                 string tb1 = sdate.ToString("yyyyMM");
@@ -247,9 +240,8 @@ namespace MelbeVel.Controllers.api
                                 }
 
                                 var mo = new room_electricityData();
-                                // The label comes from jdate, so each slot is named by the month
-                                // its end reading falls in.
-                                mo.time = jdate.ToString("MM月");
+                                // The label comes from sdate, the month the slot covers.
+                                mo.time = sdate.ToString("MM月");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
@@ -303,7 +295,7 @@ namespace MelbeVel.Controllers.api
                                     }
                                 }
                                 var mo = new room_electricityData();
-                                mo.time = DateTime.Now.AddHours(-i).ToString("HH:00");
+                                mo.time = nowtime.AddHours(-i).ToString("HH:00");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
@@ -311,7 +303,7 @@ namespace MelbeVel.Controllers.api
                         else if (date == "月")
                         {
                             // Daily mode, identical rules: slot 0 ends at the current hour, other
-                            // slots end at midnight, and each slot starts at the previous
+                            // slots end at the next midnight, and each slot starts at its own
                             // midnight.
                             for (int i = 0; i < 6; i++)
                             {
@@ -322,16 +314,16 @@ namespace MelbeVel.Controllers.api
                                 }
                                 else
                                 {
-                                    jdate = nowtime.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                    jdate = nowtime.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                                 }
-                                string tb = nowtime.AddDays(-i).ToString("yyyyMM");
+                                string tb = Convert.ToDateTime(jdate).ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
                                 if (!obj)
                                 {
                                     bll.CreateTable(tb);
                                 }
-                                string sdate = nowtime.AddDays(-(i + 1)).ToString("yyyy-MM-dd 00:00:00");
-                                string tb1 = nowtime.AddDays(-(i + 1)).ToString("yyyyMM");
+                                string sdate = nowtime.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                string tb1 = nowtime.AddDays(-i).ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)
                                 {
@@ -354,14 +346,14 @@ namespace MelbeVel.Controllers.api
                                     }
                                 }
                                 var mo = new room_electricityData();
-                                mo.time = DateTime.Now.AddDays(-i).ToString("dd号");
+                                mo.time = nowtime.AddDays(-i).ToString("dd号");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
                         }
                         else if (date == "年")
                         {
-                            // Monthly mode, identical rules: the last midnight of each month, with
+                            // Monthly mode, identical rules: the midnights starting each month, with
                             // slot 0 ending at the current hour.
                             for (int i = 0; i < 6; i++)
                             {
@@ -375,7 +367,7 @@ namespace MelbeVel.Controllers.api
                                 {
                                     string jdate1 = nowtime.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
                                     DateTime jdate2 = Convert.ToDateTime(jdate1);
-                                    jdate = jdate2.AddDays(-1);
+                                    jdate = jdate2;
                                 }
                                 string tb = jdate.ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
@@ -385,7 +377,7 @@ namespace MelbeVel.Controllers.api
                                 }
                                 string sdate2 = nowtime.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
                                 DateTime sdate1 = Convert.ToDateTime(sdate2);
-                                DateTime sdate = sdate1.AddDays(-1);
+                                DateTime sdate = sdate1;
                                 string tb1 = sdate.ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)
@@ -411,7 +403,7 @@ namespace MelbeVel.Controllers.api
                                 }
 
                                 var mo = new room_electricityData();
-                                mo.time = jdate.ToString("MM月");
+                                mo.time = sdate.ToString("MM月");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
@@ -462,7 +454,7 @@ namespace MelbeVel.Controllers.api
                                     }
                                 }
                                 var mo = new room_electricityData();
-                                mo.time = DateTime.Now.AddHours(-i).ToString("HH:00");
+                                mo.time = nowtime.AddHours(-i).ToString("HH:00");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
@@ -479,16 +471,16 @@ namespace MelbeVel.Controllers.api
                                 }
                                 else
                                 {
-                                    jdate = nowtime.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                    jdate = nowtime.AddDays(-i + 1).ToString("yyyy-MM-dd 00:00:00");
                                 }
-                                string tb = nowtime.AddDays(-i).ToString("yyyyMM");
+                                string tb = Convert.ToDateTime(jdate).ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
                                 if (!obj)
                                 {
                                     bll.CreateTable(tb);
                                 }
-                                string sdate = nowtime.AddDays(-(i + 1)).ToString("yyyy-MM-dd 00:00:00");
-                                string tb1 = nowtime.AddDays(-(i + 1)).ToString("yyyyMM");
+                                string sdate = nowtime.AddDays(-i).ToString("yyyy-MM-dd 00:00:00");
+                                string tb1 = nowtime.AddDays(-i).ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)
                                 {
@@ -511,7 +503,7 @@ namespace MelbeVel.Controllers.api
                                     }
                                 }
                                 var mo = new room_electricityData();
-                                mo.time = DateTime.Now.AddDays(-i).ToString("dd号");
+                                mo.time = nowtime.AddDays(-i).ToString("dd号");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }
@@ -531,7 +523,7 @@ namespace MelbeVel.Controllers.api
                                 {
                                     string jdate1 = nowtime.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
                                     DateTime jdate2 = Convert.ToDateTime(jdate1);
-                                    jdate = jdate2.AddDays(-1);
+                                    jdate = jdate2;
                                 }
                                 string tb = jdate.ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
@@ -541,7 +533,7 @@ namespace MelbeVel.Controllers.api
                                 }
                                 string sdate2 = nowtime.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
                                 DateTime sdate1 = Convert.ToDateTime(sdate2);
-                                DateTime sdate = sdate1.AddDays(-1);
+                                DateTime sdate = sdate1;
                                 string tb1 = sdate.ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)
@@ -567,7 +559,7 @@ namespace MelbeVel.Controllers.api
                                 }
 
                                 var mo = new room_electricityData();
-                                mo.time = jdate.ToString("MM月");
+                                mo.time = sdate.ToString("MM月");
                                 mo.EH = value - value1;
                                 liselect.Add(mo);
                             }

@@ -191,7 +191,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
 
                
                 // 水数据
-                var water_all = water_bll.GetModelList(" EntireTime='" + modern_start_time.ToString() + "' or EntireTime='" + modern_end_time.ToString() + "' or EntireTime='" + upper_start_time.ToString() + "' or EntireTime='" + upper_end_time.ToString() + "' ");
+                var water_all = water_bll.GetModelList(" EntireTime='" + modern_start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + modern_end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + upper_start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + upper_end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 // Meters report cumulative readings, so use in a window is the reading at its end
                 // minus the reading at its start. Both rows must exist with EntireTime exactly on
                 // the boundary. For example, 1200.5 - 1180.0 = 20.5.
@@ -230,7 +230,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 }
 
                 // 气数据
-                var gas_all = gas_bll.GetModelList(" EntireTime='" + modern_start_time.ToString() + "' or EntireTime='" + modern_end_time.ToString() + "' or EntireTime='" + upper_start_time.ToString() + "' or EntireTime='" + upper_end_time.ToString() + "' ");
+                var gas_all = gas_bll.GetModelList(" EntireTime='" + modern_start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + modern_end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + upper_start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + upper_end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 // Gas follows the same end-minus-start rule as water, with the same zero result
                 // when a boundary row is missing.
                 if (gas_all.Count > 0)

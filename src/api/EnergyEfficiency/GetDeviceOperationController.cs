@@ -84,17 +84,17 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                             }
                             return false;
                         }).ToList();
-                        foreach (var ditem in deviceValue)
+                        foreach (var ditem in deviceValue.Take(1))
                         {
-                            // This counts matching rows, not devices, so duplicate rows at the
-                            // same hour raise the count.
+                            // This counts devices, not rows, so duplicate rows at the same hour
+                            // count once.
                             devicesAllTrue += 1;
                         }
                     }
 
-                    // A system is 1 only when the row count equals its device count exactly. An
-                    // empty device list gives 0 == 0, so such a system reports 1.
-                    if (devicesAll == devicesAllTrue)
+                    // A system is 1 only when every one of its devices reported. A system with
+                    // no devices reports 0.
+                    if (devicesAll != 0 && devicesAll == devicesAllTrue)
                     {
                         res.SystematicState = 1;
                     }

@@ -52,9 +52,9 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 decimal gas_total = 0;
 
                 // The end bound is inclusive because the last hour needs the reading taken at
-                // end_dt. Both bounds come from DateTime.ToString(), so they use the server
-                // culture's date format.
-                var water_model_list = water_bll.GetModelList(" EntireTime>='" + satrt_dt.ToString() + "' and EntireTime<='" + end_dt.ToString() + "' ");
+                // end_dt. Both bounds are written as yyyy-MM-dd HH:mm:ss, whatever the server
+                // culture.
+                var water_model_list = water_bll.GetModelList(" EntireTime>='" + satrt_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' and EntireTime<='" + end_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 // This is 24 for a past day, or the number of whole hours so far for today. At
                 // 00:xx today it is 0, and every list comes back empty with totals of 0.
                 double ToDay_Hours = (end_dt - satrt_dt).TotalHours;
@@ -84,7 +84,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                     calendar_data.Value = thisHour_value;
                     water_data_list.Add(calendar_data);
                 }
-                var gas_model_list = gas_bll.GetModelList(" EntireTime>='" + satrt_dt.ToString() + "' and EntireTime<='" + end_dt.ToString() + "' ");
+                var gas_model_list = gas_bll.GetModelList(" EntireTime>='" + satrt_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' and EntireTime<='" + end_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 for (int j = 0; j < ToDay_Hours; j++)
                 {
                     DateTime thisHour_satrt = satrt_dt.AddHours(j);

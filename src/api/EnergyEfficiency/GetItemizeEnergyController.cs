@@ -47,7 +47,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 DateTime end_time = DateTime.Parse(dt.ToString("yyyy-MM-dd") + " " + dt.ToString("HH") + ":" + "00" + ":" + "00");
 
                 // Only the rows at exactly these two instants are fetched.
-                List<electricity_data> list = bll.GetModelListDate(" EntireTime='" + start_time.ToString() + "' or EntireTime='" + end_time.ToString() + "' ", tableName);
+                List<electricity_data> list = bll.GetModelListDate(" EntireTime='" + start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' ", tableName);
                 List<device_info> device_list = device_bll.GetModelList("");
 
 

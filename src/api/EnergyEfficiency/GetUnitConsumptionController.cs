@@ -35,7 +35,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 decimal waterYield = 0;
                 decimal avg_water_consumption = 0;
 
-                List<water_data> waterList = water_bll.GetModelList(" EntireTime='" + start_time.ToString() + "' or EntireTime='" + end_time.ToString() + "' ");
+                List<water_data> waterList = water_bll.GetModelList(" EntireTime='" + start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 //如果数据大于等于2，说明有数据了
                 if (waterList.Count >= 2)
                 {
@@ -69,7 +69,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 //天然气
                 decimal gasConsumption = 0;
 
-                List<gas_data> gasList = gas_bll.GetModelList(" EntireTime='" + start_time.ToString() + "' or EntireTime='" + end_time.ToString() + "' ");
+                List<gas_data> gasList = gas_bll.GetModelList(" EntireTime='" + start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 //如果数据大于等于2，说明有数据了
                 if (gasList.Count >= 2)
                 {
@@ -109,7 +109,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                     bll.CreateTable(tableName);
                 }
                 
-                List<electricity_data> elect_list = bll.GetModelListDate(" EntireTime='" + start_time.ToString() + "' or EntireTime='" + end_time.ToString() + "' ", tableName);
+                List<electricity_data> elect_list = bll.GetModelListDate(" EntireTime='" + start_time.ToString("yyyy-MM-dd HH:mm:ss") + "' or EntireTime='" + end_time.ToString("yyyy-MM-dd HH:mm:ss") + "' ", tableName);
                 List<device_info> device_list = device_bll.GetModelList("");
                 foreach (var item in device_list)
                 {
