@@ -35,7 +35,6 @@ namespace MelbeVel.Controllers.api
                     List<device_info> all = bll_info.GetModelList("").Where(x => x.DeviceName.Contains("空调")).ToList();
 
                     // Every window below is read from the month table of its start.
-                    string StrToy = DateTime.Now.ToString("yyyyMM");//本月
 
                     if (date == "日")
                     {

@@ -40,8 +40,7 @@ namespace MelbeVel.Controllers.api
                         // this room. The list is read once per request and reused for every slot.
                         List<device_info> device_info_list = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆一楼").ToList();
 
-                        // The current month; each slot reads the month table of its own window.
-                        string month = DateTime.Now.ToString("yyyyMM");
+                        // Each slot reads the month table of its own window.
 
                         #region  日数据
                         if (date == "日")
@@ -185,7 +184,6 @@ namespace MelbeVel.Controllers.api
                         List<DataServer.api.power_loadData> list = new List<DataServer.api.power_loadData>();
                         // Same calculation as the first room, for the devices on this floor name.
                         List<device_info> device_info_list = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
-                        string month = DateTime.Now.ToString("yyyyMM");
 
                         #region  日数据
                         if (date == "日")
@@ -297,7 +295,6 @@ namespace MelbeVel.Controllers.api
                         // Same calculation as the first room, for the devices on this floor name.
                         List<device_info> device_info_list = bll_info.GetModelList("").Where(x => x.FloorName == "图书馆一楼").ToList();
 
-                        string month = DateTime.Now.ToString("yyyyMM");
 
                         #region  日数据
                         if (date == "日")

@@ -37,7 +37,6 @@ namespace MelbeVel.Controllers.api
                 if (!string.IsNullOrEmpty(room.type) && !string.IsNullOrEmpty(room.name))
                 {
                     // Each hourly window is read from the month table of its start hour.
-                    string month = DateTime.Now.ToString("yyyyMM");
                     if (room.type == "电流")
                     {
                         List<current_voltageData> list = new List<current_voltageData>();

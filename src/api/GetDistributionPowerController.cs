@@ -32,7 +32,6 @@ namespace MelbeVel.Controllers.api
                 {
                     List<distribution_powerData> list = new List<distribution_powerData>();
                     var roomList = bll_info.GetModelList("").Where(x => x.DeviceName == room.name).ToList();
-                    string month = DateTime.Now.ToString("yyyyMM");
                     for (int i = 0; i < 6; i++)
                     {
                         distribution_powerData model = new distribution_powerData();

@@ -52,14 +52,12 @@ namespace MelbeVel.Controllers.api
                 }
 
                 List<device_info> lst = bll_info.GetModelList("");
-                // Reset for each device, so a device with no matching row gets a null value
-                // rather than the previous device's reading.
-                decimal? tadev = 0.0M;
-                decimal? ydev = 0.0M;
                 foreach (device_info item in lst)
                 {
-                    tadev = null;
-                    ydev = null;
+                    // Declared for each device, so a device with no matching row gets a null
+                    // value rather than the previous device's reading.
+                    decimal? tadev = null;
+                    decimal? ydev = null;
                     electrical_rankingData data = new electrical_rankingData();
                     data.ElectricaName = item.DeviceName;
                     // Both month tables are loaded in full for every device, and these calls run

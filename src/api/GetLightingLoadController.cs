@@ -29,8 +29,6 @@ namespace MelbeVel.Controllers.api
                     // Lighting devices are those whose DeviceName contains "照明", the same rule as
                     // the illumination endpoint.
                     List<DataServer.Model.device_info> Lighting = bll_info.GetModelList("").Where(x => x.DeviceName.Contains("照明")).ToList();
-                    //获取年月
-                    string date_ = DateTime.Now.ToString("yyyyMM");
                     if (date == "日")
                     {
 

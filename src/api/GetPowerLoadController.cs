@@ -44,7 +44,6 @@ namespace MelbeVel.Controllers.api
                     string edate = "";
                     // Each bucket reads the month table (yyyyMM) of its start; no bucket spans two
                     // months.
-                    string currDate = DateTime.Now.ToString("yyyyMM");
                     if (date == "日")
                     {
                         // The minute value is read and overwritten but never used for the time

@@ -43,12 +43,18 @@ namespace DataServer.BLL
     public class electricity_data : base_bll<Model.electricity_data>
     {
         /// <summary>
-        /// 获得某月分表的数据列表，分表不存在时先建表（无数据）
+        /// 获得某月分表的数据列表，分表不存在时为空列表
         /// </summary>
         public List<Model.electricity_data> GetModelListDate(string strWhere, string yyyyMM)
         {
-            CreateTable(yyyyMM);
-            return GetList("electricity_data_" + yyyyMM, strWhere);
+            try
+            {
+                return GetList("electricity_data_" + yyyyMM, strWhere);
+            }
+            catch (MySqlException ex) when (ex.ErrorCode == MySqlErrorCode.NoSuchTable)
+            {
+                return new List<Model.electricity_data>();
+            }
         }
 
         /// <summary>
