@@ -36,13 +36,13 @@ namespace MelbeVel.Controllers.api
             // never becomes a code-500 body.
             string appDB = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
 
-            string tableNmae = DateTime.Now.ToString("yyyyMM");
+            string tableName = DateTime.Now.ToString("yyyyMM");
             // Makes sure the current month's table exists before any read, so a new month does not
             // fail on a missing table.
-            var IsExistsTable = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae);
+            var IsExistsTable = bll.IsExistsTable(appDB, "electricity_data_" + tableName);
             if (!IsExistsTable)
             {
-                bll.CreateTable(tableNmae);
+                bll.CreateTable(tableName);
             }
             try
             {
@@ -52,11 +52,11 @@ namespace MelbeVel.Controllers.api
                 {
                     DateTime ztime;
                     DateTime nowDay = DateTime.Now;
-                    tableNmae = nowDay.AddMonths(-i).ToString("yyyMM");
-                    var IsExistsTable2 = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae);
+                    tableName = nowDay.AddMonths(-i).ToString("yyyMM");
+                    var IsExistsTable2 = bll.IsExistsTable(appDB, "electricity_data_" + tableName);
                     if (!IsExistsTable2)
                     {
-                        bll.CreateTable(tableNmae);
+                        bll.CreateTable(tableName);
                     }
                     string time = nowDay.AddMonths(-i).ToString("MM月");
                     string zz = "";
@@ -79,24 +79,24 @@ namespace MelbeVel.Controllers.api
                     string ss2 = nowDay.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
                     DateTime ss1 = Convert.ToDateTime(ss2);
                     // Usage is measured from the previous month's last day at 00:00, so its table
-                    // may be a month older than tableNmae.
+                    // may be a month older than tableName.
                     DateTime stime = ss1.AddDays(-1);
-                    string tableNmae2 = stime.ToString("yyyyMM");
-                    var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae2);
+                    string tableName2 = stime.ToString("yyyyMM");
+                    var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableName2);
                     if (!IsExistsTable1)
                     {
-                        bll.CreateTable(tableNmae2);
+                        bll.CreateTable(tableName2);
                     }
                     // Readings for the timestamp are summed across every device. No rows gives 0,
                     // and any null EH makes the sum null.
                     decimal? yongdianzhi = 0;
-                    var model1 = bll.GetModelListDate("", tableNmae).Where(x => x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                    var model1 = bll.GetModelListDate("", tableName).Where(x => x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                     foreach (var item in model1)
                     {
                         yongdianzhi = yongdianzhi + item.EH;
                     }
                     decimal? yongdianzhi2 = 0;
-                    var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                    var model2 = bll.GetModelListDate("", tableName2).Where(x => x.EntireTime == Convert.ToDateTime(stime)).ToList();
                     foreach (var item in model2)
                     {
                         yongdianzhi2 = yongdianzhi2 + item.EH;

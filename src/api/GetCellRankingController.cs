@@ -28,13 +28,13 @@ namespace MelbeVel.Controllers.api
             // This is read outside the try, so a missing setting is not reported as code 500.
             string appDB = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
 
-            string tableNmae = DateTime.Now.ToString("yyyyMM");
+            string tableName = DateTime.Now.ToString("yyyyMM");
             // Guarantees that the current month's table exists before the room branches read from
             // it.
-            var IsExistsTable = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae);
+            var IsExistsTable = bll.IsExistsTable(appDB, "electricity_data_" + tableName);
             if (!IsExistsTable)
             {
-                bll.CreateTable(tableNmae);
+                bll.CreateTable(tableName);
             }
             try
             {
@@ -54,12 +54,12 @@ namespace MelbeVel.Controllers.api
                         // this falls in the previous month's table.
                         string stime = nowDay.AddDays(-1).ToString("yyyy-MM-dd 00:00:00");
                         // The table is picked from yesterday's month to match stime, which can
-                        // differ from tableNmae.
-                        string tableNmae2 = nowDay.AddDays(-1).ToString("yyyMM");
-                        var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae2);
+                        // differ from tableName.
+                        string tableName2 = nowDay.AddDays(-1).ToString("yyyMM");
+                        var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableName2);
                         if (!IsExistsTable1)
                         {
-                            bll.CreateTable(tableNmae2);
+                            bll.CreateTable(tableName2);
                         }
                         // All devices are loaded and then filtered in memory by floor name.
                         var device_info = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆一楼").ToList();
@@ -67,7 +67,7 @@ namespace MelbeVel.Controllers.api
                         {
                             // The whole month's table is fetched again for every device before
                             // filtering.
-                            var model = bll.GetModelListDate("", tableNmae).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                            var model = bll.GetModelListDate("", tableName).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             cell_rankingData data = new cell_rankingData();
                             decimal? kc = null;
                             // If several rows match, the last one wins; readings are not summed.
@@ -79,7 +79,7 @@ namespace MelbeVel.Controllers.api
                                 data.CellName = item.DeviceName;
                                 kc = dItem.EH;
                             }
-                            var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                            var model2 = bll.GetModelListDate("", tableName2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                             // A missing start reading leaves kc2 null, so EH is null and the
                             // device sorts last.
                             decimal? kc2 = null;
@@ -111,16 +111,16 @@ namespace MelbeVel.Controllers.api
                         string stime = nowDay.AddDays(-1).ToString("yyyy-MM-dd 00:00:00");
                         // Yesterday's month can be earlier than the current table on the first day
                         // of a month.
-                        string tableNmae2 = nowDay.AddDays(-1).ToString("yyyMM");
-                        var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae2);
+                        string tableName2 = nowDay.AddDays(-1).ToString("yyyMM");
+                        var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableName2);
                         if (!IsExistsTable1)
                         {
-                            bll.CreateTable(tableNmae2);
+                            bll.CreateTable(tableName2);
                         }
                         var device_info = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
                         foreach (var item in device_info)
                         {
-                            var model = bll.GetModelListDate("", tableNmae).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                            var model = bll.GetModelListDate("", tableName).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             cell_rankingData data = new cell_rankingData();
                             // Takes the last matching row, defaulting to null when there are no rows.
                             decimal? kc = null;
@@ -129,7 +129,7 @@ namespace MelbeVel.Controllers.api
                                 data.CellName = item.DeviceName;
                                 kc = dItem.EH;
                             }
-                            var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                            var model2 = bll.GetModelListDate("", tableName2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                             decimal? kc2 = null;
                             foreach (var dItem in model2)
                             {
@@ -153,16 +153,16 @@ namespace MelbeVel.Controllers.api
                         DateTime nowDay = DateTime.Now;
                         string ztime = nowDay.ToString("yyyy-MM-dd HH:00:00");
                         string stime = nowDay.AddDays(-1).ToString("yyyy-MM-dd 00:00:00");
-                        string tableNmae2 = nowDay.AddDays(-1).ToString("yyyMM");
-                        var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableNmae2);
+                        string tableName2 = nowDay.AddDays(-1).ToString("yyyMM");
+                        var IsExistsTable1 = bll.IsExistsTable(appDB, "electricity_data_" + tableName2);
                         if (!IsExistsTable1)
                         {
-                            bll.CreateTable(tableNmae2);
+                            bll.CreateTable(tableName2);
                         }
                         var device_info = bll_info.GetModelList("").Where(x => x.FloorName == "图书馆一楼").ToList();
                         foreach (var item in device_info)
                         {
-                            var model = bll.GetModelListDate("", tableNmae).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
+                            var model = bll.GetModelListDate("", tableName).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             cell_rankingData data = new cell_rankingData();
                             decimal? kc = null;
                             foreach (var dItem in model)
@@ -170,7 +170,7 @@ namespace MelbeVel.Controllers.api
                                 data.CellName = item.DeviceName;
                                 kc = dItem.EH;
                             }
-                            var model2 = bll.GetModelListDate("", tableNmae2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
+                            var model2 = bll.GetModelListDate("", tableName2).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                             decimal? kc2 = null;
                             foreach (var dItem in model2)
                             {

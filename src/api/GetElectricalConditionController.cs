@@ -37,7 +37,7 @@ namespace MelbeVel.Controllers.api
             var dataBaseName = System.Configuration.ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
             try
             {
-                List<DataServer.api.electrical_conditionData> Allhcafter = new List<DataServer.api.electrical_conditionData>();
+                List<DataServer.api.electrical_conditionData> list = new List<DataServer.api.electrical_conditionData>();
                 // Only devices on this exact floor name are summed. If none match, every sum stays
                 // 0 and every ratio falls back to 100.
                 var devices_info2 = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
@@ -312,11 +312,11 @@ namespace MelbeVel.Controllers.api
                 }
                 // The list always holds a single entry that carries all six totals and three
                 // ratios.
-                Allhcafter.Add(datap);
+                list.Add(datap);
 
                 model.code = 200;
                 model.msg = "成功";
-                model.data = Allhcafter;
+                model.data = list;
             }
             catch (Exception ex)
             {

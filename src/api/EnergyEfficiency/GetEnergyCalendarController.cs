@@ -36,8 +36,8 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
             try
             {
                 DateTime now_dt = DateTime.Now;
-                DateTime satrt_dt = DateTime.Parse(Date + " 00:00:00");
-                DateTime end_dt = satrt_dt.AddDays(1);
+                DateTime start_dt = DateTime.Parse(Date + " 00:00:00");
+                DateTime end_dt = start_dt.AddDays(1);
                 // For today the range stops at the start of the current hour, since later hourly
                 // readings don't exist yet. At 14:25 the range is 00:00 to 14:00, which gives 14
                 // hours.
@@ -54,15 +54,15 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 // The end bound is inclusive because the last hour needs the reading taken at
                 // end_dt. Both bounds are written as yyyy-MM-dd HH:mm:ss, whatever the server
                 // culture.
-                var water_model_list = water_bll.GetModelList(" EntireTime>='" + satrt_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' and EntireTime<='" + end_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
+                var water_model_list = water_bll.GetModelList(" EntireTime>='" + start_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' and EntireTime<='" + end_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 // This is 24 for a past day, or the number of whole hours so far for today. At
                 // 00:xx today it is 0, and every list comes back empty with totals of 0.
-                double ToDay_Hours = (end_dt - satrt_dt).TotalHours;
+                double ToDay_Hours = (end_dt - start_dt).TotalHours;
                 for (int j = 0; j < ToDay_Hours; j++)
                 {
-                    DateTime thisHour_satrt = satrt_dt.AddHours(j);
-                    DateTime thisHour_end = thisHour_satrt.AddHours(1);
-                    var thisHour_start_model = water_model_list.Where(a => a.EntireTime.Value == thisHour_satrt).FirstOrDefault();
+                    DateTime thisHour_start = start_dt.AddHours(j);
+                    DateTime thisHour_end = thisHour_start.AddHours(1);
+                    var thisHour_start_model = water_model_list.Where(a => a.EntireTime.Value == thisHour_start).FirstOrDefault();
                     var thisHour_end_model = water_model_list.Where(a => a.EntireTime.Value == thisHour_end).FirstOrDefault();
                     decimal thisHour_value = 0;
                     // An hour missing either reading, or with a null value in either, counts as 0.
@@ -80,16 +80,16 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                     }
                     water_total += thisHour_value;
                     var calendar_data = new energy_calendar_data();
-                    calendar_data.Time = thisHour_satrt.ToString("HH:mm");
+                    calendar_data.Time = thisHour_start.ToString("HH:mm");
                     calendar_data.Value = thisHour_value;
                     water_data_list.Add(calendar_data);
                 }
-                var gas_model_list = gas_bll.GetModelList(" EntireTime>='" + satrt_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' and EntireTime<='" + end_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
+                var gas_model_list = gas_bll.GetModelList(" EntireTime>='" + start_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' and EntireTime<='" + end_dt.ToString("yyyy-MM-dd HH:mm:ss") + "' ");
                 for (int j = 0; j < ToDay_Hours; j++)
                 {
-                    DateTime thisHour_satrt = satrt_dt.AddHours(j);
-                    DateTime thisHour_end = thisHour_satrt.AddHours(1);
-                    var thisHour_start_model = gas_model_list.Where(a => a.EntireTime.Value == thisHour_satrt).FirstOrDefault();
+                    DateTime thisHour_start = start_dt.AddHours(j);
+                    DateTime thisHour_end = thisHour_start.AddHours(1);
+                    var thisHour_start_model = gas_model_list.Where(a => a.EntireTime.Value == thisHour_start).FirstOrDefault();
                     var thisHour_end_model = gas_model_list.Where(a => a.EntireTime.Value == thisHour_end).FirstOrDefault();
                     decimal thisHour_value = 0;
                     if (thisHour_start_model != null && thisHour_end_model != null)
@@ -105,7 +105,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                     }
                     gas_total += thisHour_value;
                     var calendar_data = new energy_calendar_data();
-                    calendar_data.Time = thisHour_satrt.ToString("HH:mm");
+                    calendar_data.Time = thisHour_start.ToString("HH:mm");
                     calendar_data.Value = thisHour_value;
                     gas_data_list.Add(calendar_data);
                 }
@@ -116,22 +116,22 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 // The loop runs with <=, so it can cover both the start and the end month. A past
                 // day's end_dt is the next midnight, so on the last day of a month it falls in the
                 // next month's table.
-                var ToDay_Months = Tool.GetUsedMonth1("月", satrt_dt, end_dt);
+                var ToDay_Months = Tool.GetUsedMonth1("月", start_dt, end_dt);
                 var today_strsql = "";
                 for (int j = 0; j <= ToDay_Months; j++)
                 {
-                    var satrt_month = satrt_dt.AddMonths(j).ToString("yyyyMM");
-                    if (bll.IsExistsTable(MySQLDataBase, "electricity_data_" + satrt_month))
+                    var start_month = start_dt.AddMonths(j).ToString("yyyyMM");
+                    if (bll.IsExistsTable(MySQLDataBase, "electricity_data_" + start_month))
                     {
                         // The start and end month tables are filtered to the range. Any month in
                         // between would be taken whole, but within one day there is none.
-                        if (satrt_month == satrt_dt.ToString("yyyyMM") || satrt_month == end_dt.ToString("yyyyMM"))
+                        if (start_month == start_dt.ToString("yyyyMM") || start_month == end_dt.ToString("yyyyMM"))
                         {
-                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where EntireTime>='{1}' and EntireTime<='{2}'", satrt_month, satrt_dt, end_dt);
+                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where EntireTime>='{1}' and EntireTime<='{2}'", start_month, start_dt, end_dt);
                         }
                         else
                         {
-                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where 1=1 ", satrt_month);
+                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where 1=1 ", start_month);
                         }
                         // Every subquery is followed by ") UNION all ". That suffix is 11
                         // characters long, which is why 11 are cut off below.
@@ -149,15 +149,15 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 var device_model_list = device_bll.GetModelList("");
                 for (int j = 0; j < ToDay_Hours; j++)
                 {
-                    DateTime thisHour_satrt = satrt_dt.AddHours(j);
-                    DateTime thisHour_end = thisHour_satrt.AddHours(1);
+                    DateTime thisHour_start = start_dt.AddHours(j);
+                    DateTime thisHour_end = thisHour_start.AddHours(1);
                     decimal thisHour_electricity_new = 0;
                     // Each device is metered on its own, so a device that has both readings for
                     // the hour adds its own difference. A device missing either reading adds
                     // nothing.
                     foreach (var item in device_model_list)
                     {
-                        var thisHour_start_model = electricity_model_list_new.Where(a => a.DeviceId == item.DeviceId && a.EntireTime.Value == thisHour_satrt).FirstOrDefault();
+                        var thisHour_start_model = electricity_model_list_new.Where(a => a.DeviceId == item.DeviceId && a.EntireTime.Value == thisHour_start).FirstOrDefault();
                         var thisHour_end_model = electricity_model_list_new.Where(a => a.DeviceId == item.DeviceId && a.EntireTime.Value == thisHour_end).FirstOrDefault();
                         if (thisHour_start_model != null && thisHour_end_model != null)
                         {
@@ -173,7 +173,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                     }
                     electricity_total_new += thisHour_electricity_new;
                     var calendar_data = new energy_calendar_data();
-                    calendar_data.Time = thisHour_satrt.ToString("HH:mm");
+                    calendar_data.Time = thisHour_start.ToString("HH:mm");
                     calendar_data.Value = thisHour_electricity_new;
                     electricity_data_list.Add(calendar_data);
                 }

@@ -37,37 +37,37 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 var electricity_model_list = new List<DataServer.Model.electricity_data>();
                 var MySQLDataBase = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
                 // Any type other than 年, 月 or 日 falls back to the start of the year.
-                DateTime satrt_dt = DateTime.Parse(now_dt.ToString("yyyy") + "-01-01 00:00:00");
+                DateTime start_dt = DateTime.Parse(now_dt.ToString("yyyy") + "-01-01 00:00:00");
                 if (type == "年")
                 {
-                    satrt_dt = DateTime.Parse(now_dt.ToString("yyyy") + "-01-01 00:00:00");
+                    start_dt = DateTime.Parse(now_dt.ToString("yyyy") + "-01-01 00:00:00");
                 }
                 else if (type == "月")
                 {
-                    satrt_dt = DateTime.Parse(now_dt.ToString("yyyy-MM") + "-01 00:00:00");
+                    start_dt = DateTime.Parse(now_dt.ToString("yyyy-MM") + "-01 00:00:00");
                 }
                 else if (type == "日")
                 {
-                    satrt_dt = DateTime.Parse(now_dt.ToString("yyyy-MM-dd") + " 00:00:00");
+                    start_dt = DateTime.Parse(now_dt.ToString("yyyy-MM-dd") + " 00:00:00");
                 }
 
-                // Covers every month from satrt_dt to now. Each month that has a table adds a
+                // Covers every month from start_dt to now. Each month that has a table adds a
                 // subquery: the first and current months are filtered by time, and the months
                 // between are read whole.
-                var ToDay_Months = Tool.GetUsedMonth1("月", satrt_dt, now_dt);
+                var ToDay_Months = Tool.GetUsedMonth1("月", start_dt, now_dt);
                 var today_strsql = "";
                 for (int j = 0; j <= ToDay_Months; j++)
                 {
-                    var satrt_month = satrt_dt.AddMonths(j).ToString("yyyyMM");
-                    if (bll.IsExistsTable(MySQLDataBase, "electricity_data_" + satrt_month))
+                    var start_month = start_dt.AddMonths(j).ToString("yyyyMM");
+                    if (bll.IsExistsTable(MySQLDataBase, "electricity_data_" + start_month))
                     {
-                        if (satrt_month == satrt_dt.ToString("yyyyMM") || satrt_month == now_dt.ToString("yyyyMM"))
+                        if (start_month == start_dt.ToString("yyyyMM") || start_month == now_dt.ToString("yyyyMM"))
                         {
-                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where EntireTime>='{1}' and EntireTime<='{2}'", satrt_month, satrt_dt, now_dt);
+                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where EntireTime>='{1}' and EntireTime<='{2}'", start_month, start_dt, now_dt);
                         }
                         else
                         {
-                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where 1=1 ", satrt_month);
+                            today_strsql += string.Format(" (select ElectricityId,DeviceId,EH,P,Kvar,Ia,Ib,Ic,Ua,Ub,Uc,ServiceRating,CreateTime,EntireTime,Reserve1,Reserve2,Reserve3,Reserve4,Reserve5 from electricity_data_{0} where 1=1 ", start_month);
                         }
                         // The suffix is 11 characters long, and the Substring below removes it
                         // once after the last subquery.

@@ -40,7 +40,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 // months starting at January.
                 int count = Tool.GetUsedMonth1("月", start_time, end_time);
                 //创建一个List集合进行存储展示数据
-                List<energy_trend> eneryTrend = new List<energy_trend>();
+                List<energy_trend> energyTrends = new List<energy_trend>();
 
                 // A null type becomes empty, and backslashes and single quotes are doubled because
                 // the value is pasted into a quoted filter string.
@@ -140,7 +140,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                             energy_Trend.Plan = plan.Plan.Value;
                         }
                         energy_Trend.Value = valueNumber;
-                        eneryTrend.Add(energy_Trend);
+                        energyTrends.Add(energy_Trend);
                     }
 
                 }
@@ -187,7 +187,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                                 {
                                     trend_model.Plan = plan.Plan.Value;
                                 }
-                                eneryTrend.Add(trend_model);
+                                energyTrends.Add(trend_model);
                             }
                         }
                     }
@@ -231,7 +231,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                                 {
                                     trend_model.Plan = plan.Plan.Value;
                                 }
-                                eneryTrend.Add(trend_model);
+                                energyTrends.Add(trend_model);
                             }
                         }
                     }
@@ -239,7 +239,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
 
                 model.code = 200;
                 model.msg = "成功";
-                model.data = eneryTrend;
+                model.data = energyTrends;
             }
             catch (Exception ex)
             {
