@@ -55,32 +55,32 @@ namespace MelbeVel.Controllers.api
                 var allList = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
                 // The totals start at 0 rather than null. Any null EH makes the total null, and it
                 // stays null for the rest of the sum.
-                decimal? decimaryl = default(decimal);
-                decimal? decimaryls = default(decimal);
-                decimal? decimarylz = default(decimal);
+                decimal? nowTotal = 0;
+                decimal? todayTotal = 0;
+                decimal? yesterdayTotal = 0;
                 foreach (var aitem in allList)
                 {
                     var zhs = bll.GetModelListDate("", month).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(date)).ToList();
                     foreach (var item in zhs)
                     {
-                        decimaryl = decimaryl + item.EH;
+                        nowTotal = nowTotal + item.EH;
                     }
                     var zhss = bll.GetModelListDate("", month).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(dates)).ToList();
                     foreach (var items in zhss)
                     {
-                        decimaryls = decimaryls + items.EH;
+                        todayTotal = todayTotal + items.EH;
                     }
                     var zhsz = bll.GetModelListDate("", lastmonth).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime == Convert.ToDateTime(datez)).ToList();
                     foreach (var items in zhsz)
                     {
-                        decimarylz = decimarylz + items.EH;
+                        yesterdayTotal = yesterdayTotal + items.EH;
                     }
                 }
                 daily_electricityData model = new daily_electricityData();
                 // Example: if the hour total is 1250, today's 00:00 total is 1100 and the total one
                 // day back is 980, then CurrentDate = 150 and YesterDay = 120.
-                model.CurrentDate = decimaryl - decimaryls;
-                model.YesterDay = decimaryls - decimarylz;
+                model.CurrentDate = nowTotal - todayTotal;
+                model.YesterDay = todayTotal - yesterdayTotal;
                 list.Add(model);
                 result.code = 200;
                 result.msg = "成功";

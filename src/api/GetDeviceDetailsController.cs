@@ -53,14 +53,14 @@ namespace MelbeVel.Controllers.api
                     // The window is half-open from 00:00 today to 00:00 tomorrow, so it covers
                     // exactly the current day.
                     var zhs = bll.GetModelListDate("", month).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= Convert.ToDateTime(date) && x.EntireTime < Convert.ToDateTime(dates));
-                    decimal? decimaryl = default(decimal);
+                    decimal? total = 0;
                     foreach (var items in zhs)
                     {
                         // P values are added per row, so the result is a sum of samples, not an
                         // energy figure. A null P makes the total null.
-                        decimaryl = decimaryl + items.P;
+                        total = total + items.P;
                     }
-                    model.P = decimaryl;
+                    model.P = total;
                     model.Illuminance = "30%";
                     list.Add(model);
                 }

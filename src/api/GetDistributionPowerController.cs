@@ -44,17 +44,17 @@ namespace MelbeVel.Controllers.api
                         string edate = now.AddHours(-i + 1).ToString("yyyy-MM-dd HH:00:00");
                         // The total is shared across all same-named devices in the slot, so P is
                         // their combined sum for the hour.
-                        decimal? indd = default(decimal);
+                        decimal? total = 0;
                         foreach (var aitem in roomList)
                         {
                             var zhs = bll.GetModelListDate("", Convert.ToDateTime(sdate).ToString("yyyyMM")).Where(x => x.DeviceId == aitem.DeviceId && x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate));
                             foreach (var item in zhs)
                             {
-                                indd = indd + item.P;
+                                total = total + item.P;
                             }
                             // P is assigned inside the device loop. When no device matches the
                             // name, P is never assigned and keeps the model's default.
-                            model.P = indd;
+                            model.P = total;
                         }
                         list.Add(model);
                     }

@@ -71,50 +71,50 @@ namespace MelbeVel.Controllers.api
                         #region 当前
                         // Switch room 1 covers the devices whose FloorName is exactly this string.
                         // No match yields an empty list with code 200.
-                        List<device_info> tthis = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆一楼").ToList();
+                        List<device_info> devices = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆一楼").ToList();
                         int num = 0;
-                        foreach (device_info item in tthis)
+                        foreach (device_info item in devices)
                         {
                             num++;
                             // Reads the whole month table again for each device and then filters
                             // it in memory. The number of reads grows with the device count.
                             List<electricity_data> thislist = bll.GetModelListDate("",nowtime).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
-                            equipment_monitoringData thiss = new equipment_monitoringData();
-                            thiss.SerialNumber = num;
+                            equipment_monitoringData model = new equipment_monitoringData();
+                            model.SerialNumber = num;
                             decimal sum = 0;
                             // If there is no reading for this hour, the current value stays 0.
-                            decimal? num1 = sum;
-                            thiss.DeviceName = item.DeviceName;
+                            decimal? nowEH = sum;
+                            model.DeviceName = item.DeviceName;
                             foreach (electricity_data s in thislist)
                             {
                                 // When several rows match, the last one wins.
-                                num1 = s.EH;
+                                nowEH = s.EH;
                             }
                             #endregion
 
                             #region 昨天
                             List<electricity_data> thislists = bll.GetModelListDate("", nowtime1).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                             decimal suma = 0;
-                            decimal? num2 = suma;
+                            decimal? yesterdayEH = suma;
                             foreach (electricity_data s in thislists)
                             {
-                                num2 = s.EH;
+                                yesterdayEH = s.EH;
                             }
                             // Example: 1520.5 now and 1480.0 at midnight gives 40.5. With one side
                             // missing, the result is the other reading itself or its negative. If
                             // either EH is null, the result is null.
-                            thiss.EH = num1 - num2;
+                            model.EH = nowEH - yesterdayEH;
                             // A difference of exactly zero means the device is stopped. A null
                             // difference is not equal to 0, so it is reported as running (1).
-                            if (thiss.EH == 0)
+                            if (model.EH == 0)
                             {
-                                thiss.DeviceState = 0;
+                                model.DeviceState = 0;
                             }
                             else
                             {
-                                thiss.DeviceState = 1;
+                                model.DeviceState = 1;
                             }
-                            sdd.Add(thiss);
+                            sdd.Add(model);
                             #endregion
                         }
 
@@ -141,45 +141,45 @@ namespace MelbeVel.Controllers.api
                         #region 当前
                         // Switch room 2 covers the devices on this FloorName. The steps are the
                         // same as room 1, with SerialNumber set later in the loop.
-                        List<device_info> tthis = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
+                        List<device_info> devices = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
                         int num = 0;
-                        foreach (device_info item in tthis)
+                        foreach (device_info item in devices)
                         {
                             num++;
                             List<electricity_data> thislist = bll.GetModelListDate("",nowtime).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
-                            equipment_monitoringData thiss = new equipment_monitoringData();
+                            equipment_monitoringData model = new equipment_monitoringData();
                             decimal sum = 0;
-                            decimal? num1 = sum;
+                            decimal? nowEH = sum;
 
                             foreach (electricity_data s in thislist)
                             {
-                                num1 = s.EH;
+                                nowEH = s.EH;
                             }
                             #endregion
 
                             #region 昨天
                             List<electricity_data> thislists = bll.GetModelListDate("",nowtime1).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                             decimal suma = 0;
-                            decimal? num2 = suma;
+                            decimal? yesterdayEH = suma;
 
                             foreach (electricity_data s in thislists)
                             {
-                                num2 = s.EH;
+                                yesterdayEH = s.EH;
                             }
                             // SerialNumber is 1-based and follows the device list order.
-                            thiss.SerialNumber = num;
-                            thiss.DeviceName = item.DeviceName;
-                            thiss.EH = num1 - num2;
-                            if (thiss.EH == 0)
+                            model.SerialNumber = num;
+                            model.DeviceName = item.DeviceName;
+                            model.EH = nowEH - yesterdayEH;
+                            if (model.EH == 0)
                             {
-                                thiss.DeviceState = 0;
+                                model.DeviceState = 0;
                             }
                             else
                             {
-                                thiss.DeviceState = 1;
+                                model.DeviceState = 1;
                             }
 
-                            sdd.Add(thiss);
+                            sdd.Add(model);
                             #endregion
                         }
 
@@ -205,42 +205,42 @@ namespace MelbeVel.Controllers.api
                         #region 当前
                         // Switch room 3 covers the devices on this FloorName. Its counter is
                         // incremented at assignment but gives the same 1-based numbering.
-                        List<device_info> tthis = bll_info.GetModelList("").Where(x => x.FloorName == "图书馆一楼").ToList();
+                        List<device_info> devices = bll_info.GetModelList("").Where(x => x.FloorName == "图书馆一楼").ToList();
                         int num = 0;
-                        foreach (device_info item in tthis)
+                        foreach (device_info item in devices)
                         {
                             List<electricity_data> thislist = bll.GetModelListDate("",nowtime).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
-                            equipment_monitoringData thiss = new equipment_monitoringData();
+                            equipment_monitoringData model = new equipment_monitoringData();
                             decimal sum = 0;
-                            decimal? num1 = sum;
+                            decimal? nowEH = sum;
 
                             foreach (electricity_data s in thislist)
                             {
-                                num1 = s.EH;
+                                nowEH = s.EH;
                             }
                             #endregion
 
                             #region 昨天time
                             List<electricity_data> thislists = bll.GetModelListDate("", nowtime1).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
                             decimal suma = 0;
-                            decimal? num2 = suma;
+                            decimal? yesterdayEH = suma;
                             foreach (electricity_data s in thislists)
                             {
-                                num2 = s.EH;
+                                yesterdayEH = s.EH;
                             }
                             // Pre-increment, so the first device gets 1.
-                            thiss.SerialNumber = ++num;
-                            thiss.DeviceName = item.DeviceName;
-                            thiss.EH = num1 - num2;
-                            if (thiss.EH == 0)
+                            model.SerialNumber = ++num;
+                            model.DeviceName = item.DeviceName;
+                            model.EH = nowEH - yesterdayEH;
+                            if (model.EH == 0)
                             {
-                                thiss.DeviceState = 0;
+                                model.DeviceState = 0;
                             }
                             else
                             {
-                                thiss.DeviceState = 1;
+                                model.DeviceState = 1;
                             }
-                            sdd.Add(thiss);
+                            sdd.Add(model);
                             #endregion
                         }
 

@@ -30,16 +30,16 @@ namespace MelbeVel.Controllers.api
                 if (!string.IsNullOrEmpty(room.name))
                 {
                     List<essential_informationData> ss = new List<essential_informationData>();
-                    essential_informationData thiss = new essential_informationData();
-                    thiss.DeviceName = room.name;
+                    essential_informationData model = new essential_informationData();
+                    model.DeviceName = room.name;
                     // These fields hold fixed label text, not stored device data.
-                    thiss.UnitType = "设备型号";
-                    thiss.ManuFacturer = "生产厂家";
-                    thiss.RatedCapacity = "额定容量";
-                    thiss.NominalVoltage = "额定电压";
-                    thiss.CarryDate = "投运日期";
-                    thiss.CarryState = "投运状态";
-                    ss.Add(thiss);
+                    model.UnitType = "设备型号";
+                    model.ManuFacturer = "生产厂家";
+                    model.RatedCapacity = "额定容量";
+                    model.NominalVoltage = "额定电压";
+                    model.CarryDate = "投运日期";
+                    model.CarryState = "投运状态";
+                    ss.Add(model);
                     jg.code = 200;
                     jg.msg = "成功";
                     jg.data = ss;

@@ -22,12 +22,12 @@ namespace MelbeVel.Controllers.api
             try
             {
                 List<fault_conditionData> questionData = new List<fault_conditionData>();
-                fault_conditionData thiss = new fault_conditionData();
+                fault_conditionData model = new fault_conditionData();
                 // The total must equal NormalNumber plus AbnormalNumber: 22 = 22 + 0.
-                thiss.DeviceNumber = 22;
-                thiss.NormalNumber = 22;
-                thiss.AbnormalNumber = 0;
-                questionData.Add(thiss);
+                model.DeviceNumber = 22;
+                model.NormalNumber = 22;
+                model.AbnormalNumber = 0;
+                questionData.Add(model);
                 jg.code = 200;
                 jg.msg = "成功";
                 jg.data = questionData;

@@ -35,11 +35,11 @@ namespace MelbeVel.Controllers.api
                     {
                         DateTime time = DateTime.Now;
                         string time1 = time.AddHours(-i).ToString("HH:00");
-                        gas_consumptionData thiss = new gas_consumptionData();
-                        thiss.time = time1;
+                        gas_consumptionData model = new gas_consumptionData();
+                        model.time = time1;
                         // Rounded to three places, so this always reports 0.493.
-                        thiss.GasValue = Math.Round(Convert.ToDecimal(0.492831541218638), 3);
-                        Data.Add(thiss);
+                        model.GasValue = Math.Round(Convert.ToDecimal(0.492831541218638), 3);
+                        Data.Add(model);
                     }
                 }
 
@@ -51,10 +51,10 @@ namespace MelbeVel.Controllers.api
                         // Day-of-month labels. Across a month boundary they drop from 01号 back to
                         // the previous month's last days.
                         string time1 = time.AddDays(-i).ToString("dd号");
-                        gas_consumptionData thiss = new gas_consumptionData();
-                        thiss.time = time1;
-                        thiss.GasValue = randomResult;
-                        Data.Add(thiss);
+                        gas_consumptionData model = new gas_consumptionData();
+                        model.time = time1;
+                        model.GasValue = randomResult;
+                        Data.Add(model);
                     }
                 }
 
@@ -66,10 +66,10 @@ namespace MelbeVel.Controllers.api
                         // Month labels go back six months and wrap past January, for example 02月,
                         // 01月, 12月.
                         string time1 = time.AddMonths(-i).ToString("MM月");
-                        gas_consumptionData thiss = new gas_consumptionData();
-                        thiss.time = time1;
-                        thiss.GasValue = randomResults;
-                        Data.Add(thiss);
+                        gas_consumptionData model = new gas_consumptionData();
+                        model.time = time1;
+                        model.GasValue = randomResults;
+                        Data.Add(model);
                     }
                 }
                 jg.code = 200;
