@@ -31,7 +31,7 @@ namespace MelbeVel.Controllers.api
         /// </summary>
         public HttpResponseMessage Get(string date="")
         {
-            get_electric_quantity get_Temperature = new get_electric_quantity();
+            get_electric_quantity entity = new get_electric_quantity();
 
             var _dataBase = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
 
@@ -241,26 +241,26 @@ namespace MelbeVel.Controllers.api
                     // Success is reported only in the body. The HTTP status stays at the
                     // HttpResponseMessage default for the empty-parameter and exception cases as
                     // well.
-                    get_Temperature.code = 200;
-                    get_Temperature.msg = "成功";
-                    get_Temperature.data = _list;
+                    entity.code = 200;
+                    entity.msg = "成功";
+                    entity.data = _list;
                 }
                 else
                 {
-                    get_Temperature.code = 201;
-                    get_Temperature.msg = "参数为空";
+                    entity.code = 201;
+                    entity.msg = "参数为空";
                 }
             }
             catch (Exception e)
             {
-                get_Temperature.code = 500;
+                entity.code = 500;
                 // The exception message is returned to the caller as part of msg.
-                get_Temperature.msg = "失败，" + e.Message;
+                entity.msg = "失败，" + e.Message;
             }
 
             // The payload is serialised by hand and not content-negotiated, so the body is always
             // UTF-8 JSON.
-            HttpResponseMessage result = new HttpResponseMessage { Content = new StringContent(JsonConvert.SerializeObject(get_Temperature), Encoding.GetEncoding("UTF-8"), "application/json") };
+            HttpResponseMessage result = new HttpResponseMessage { Content = new StringContent(JsonConvert.SerializeObject(entity), Encoding.GetEncoding("UTF-8"), "application/json") };
 
             return result;
            

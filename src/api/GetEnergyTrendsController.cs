@@ -28,7 +28,7 @@ namespace MelbeVel.Controllers.api
         /// </summary>
         public HttpResponseMessage Get(string date="")
         {
-            get_energy_trend get_Temperature = new get_energy_trend();
+            get_energy_trend entity = new get_energy_trend();
 
             var _dataBase = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
 
@@ -262,24 +262,24 @@ namespace MelbeVel.Controllers.api
 
                     // Status is carried in the body as code 200, 201 or 500. The HTTP status is
                     // left at its default in every case.
-                    get_Temperature.code = 200;
-                    get_Temperature.msg = "成功";
-                    get_Temperature.data = _list;
+                    entity.code = 200;
+                    entity.msg = "成功";
+                    entity.data = _list;
                 }
                 else
                 {
-                    get_Temperature.code = 201;
-                    get_Temperature.msg = "参数不能为空";
+                    entity.code = 201;
+                    entity.msg = "参数不能为空";
                 }
             }
             catch (Exception e)
             {
-                get_Temperature.code = 500;
+                entity.code = 500;
                 // The raw exception message is returned to the client inside msg.
-                get_Temperature.msg = "失败，" + e.Message;
+                entity.msg = "失败，" + e.Message;
             }
 
-            HttpResponseMessage result = new HttpResponseMessage { Content = new StringContent(JsonConvert.SerializeObject(get_Temperature), Encoding.GetEncoding("UTF-8"), "application/json") };
+            HttpResponseMessage result = new HttpResponseMessage { Content = new StringContent(JsonConvert.SerializeObject(entity), Encoding.GetEncoding("UTF-8"), "application/json") };
 
             return result;
         }

@@ -21,8 +21,8 @@ namespace MelbeVel.Controllers.api
         /// </summary>
         public HttpResponseMessage Get(string date = "")
         {
-            int randomResult = 11;
-            int randomResults = 366;
+            int dayValue = 11;
+            int monthValue = 366;
             get_gas_consumption jg = new get_gas_consumption();
             try
             {
@@ -53,7 +53,7 @@ namespace MelbeVel.Controllers.api
                         string time1 = time.AddDays(-i).ToString("dd号");
                         gas_consumptionData model = new gas_consumptionData();
                         model.time = time1;
-                        model.GasValue = randomResult;
+                        model.GasValue = dayValue;
                         Data.Add(model);
                     }
                 }
@@ -68,7 +68,7 @@ namespace MelbeVel.Controllers.api
                         string time1 = time.AddMonths(-i).ToString("MM月");
                         gas_consumptionData model = new gas_consumptionData();
                         model.time = time1;
-                        model.GasValue = randomResults;
+                        model.GasValue = monthValue;
                         Data.Add(model);
                     }
                 }

@@ -28,14 +28,14 @@ namespace MelbeVel.Controllers.api
 
                 //获取年月
                 string date_ = DateTime.Now.ToString("yyyyMM");
-                String date_table = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
+                String database = ConfigurationManager.AppSettings["MySQLDataBase"].ToString();
                 //判断本月是否建表
                 string date_table_date = DateTime.Now.ToString("yyyyMM");
 
                 // The five checks below create any missing monthly table, so the reads further
                 // down do not hit an absent table. These are the tables for this month, the two
                 // before it, and December of each of the last two years.
-                bool date_table_date_ = bll.IsExistsTable(date_table, "electricity_data_" + date_);
+                bool date_table_date_ = bll.IsExistsTable(database, "electricity_data_" + date_);
                 if (!date_table_date_)
                 {
                     //没有表，建表
@@ -44,7 +44,7 @@ namespace MelbeVel.Controllers.api
                 //判断上个月是否建表
                 string date_table_date1 = DateTime.Now.AddMonths(-1).ToString("yyyyMM");
 
-                bool date_table_date_1 = bll.IsExistsTable(date_table, "electricity_data_" + date_table_date1);
+                bool date_table_date_1 = bll.IsExistsTable(database, "electricity_data_" + date_table_date1);
                 if (!date_table_date_1)
                 {
                     //没有表，建表
@@ -54,7 +54,7 @@ namespace MelbeVel.Controllers.api
                 //判断上上个月是否建表
                 string date_table_date2 = DateTime.Now.AddMonths(-2).ToString("yyyyMM");
 
-                bool date_table_date_2 = bll.IsExistsTable(date_table, "electricity_data_" + date_table_date2);
+                bool date_table_date_2 = bll.IsExistsTable(database, "electricity_data_" + date_table_date2);
                 if (!date_table_date_2)
                 {
                     //没有表，建表
@@ -64,7 +64,7 @@ namespace MelbeVel.Controllers.api
                 //判断去年12月是否建表
                 string date_table_date3 = DateTime.Now.AddYears(-1).ToString("yyyy12");
 
-                bool date_table_date_3 = bll.IsExistsTable(date_table, "electricity_data_" + date_table_date3);
+                bool date_table_date_3 = bll.IsExistsTable(database, "electricity_data_" + date_table_date3);
                 if (!date_table_date_3)
                 {
                     //没有表，建表
@@ -73,7 +73,7 @@ namespace MelbeVel.Controllers.api
                 //判断前年12月是否建表
                 string date_table_date4 = DateTime.Now.AddYears(-2).ToString("yyyy12");
 
-                bool date_table_date_4 = bll.IsExistsTable(date_table, "electricity_data_" + date_table_date4);
+                bool date_table_date_4 = bll.IsExistsTable(database, "electricity_data_" + date_table_date4);
                 if (!date_table_date_4)
                 {
                     //没有表，建表
@@ -253,7 +253,7 @@ namespace MelbeVel.Controllers.api
                         foreach (var item in Lighting)
                         {
                             //判断数据是否有当月表
-                            bool month_table_exists = bll.IsExistsTable(date_table, "electricity_data_" + date_month);
+                            bool month_table_exists = bll.IsExistsTable(database, "electricity_data_" + date_month);
                             // When the month has no table, ToDay is not assigned and keeps its
                             // default from the data object.
                             if (month_table_exists)
@@ -271,7 +271,7 @@ namespace MelbeVel.Controllers.api
                             }
 
                             //判断数据是否有去年当月表
-                            bool last_year_table_exists = bll.IsExistsTable(date_table, "electricity_data_" + date1);
+                            bool last_year_table_exists = bll.IsExistsTable(database, "electricity_data_" + date1);
                             if (last_year_table_exists)
                             {
                                 //名单数据

@@ -63,8 +63,8 @@ namespace MelbeVel.Controllers.api
                             }
                             // LoadRate is this reading over the month total, rounded to 3 places,
                             // then times 100: 12 over 480 gives 0.025 and so 2.5.
-                            double strLocation = Math.Round(Convert.ToDouble(bitem.P) / Convert.ToDouble(daynum), 3);
-                            electricity.LoadRate = Convert.ToDecimal(strLocation) * 100;
+                            double loadRate = Math.Round(Convert.ToDouble(bitem.P) / Convert.ToDouble(daynum), 3);
+                            electricity.LoadRate = Convert.ToDecimal(loadRate) * 100;
                             // 5.5 over EH, rounded to 3 places, times 100: an EH of 11 gives 50.0;
                             // an EH of 0 throws and the whole call returns 500.
                             electricity.ConversionRate = Math.Round(Convert.ToDecimal(5.5) / Convert.ToDecimal(bitem.EH), 3) * 100;

@@ -32,7 +32,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
 
                 // This is the month suffix passed to GetModelListDate, e.g. "202003"; only the
                 // current month's data is read.
-                var databaseName = DateTime.Now.ToString("yyyyMM");
+                var tableName = DateTime.Now.ToString("yyyyMM");
 
 
                 // The current time truncated to the hour. A device counts as reporting only if it
@@ -76,7 +76,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                     {
                         // The month's data is fetched again for every device, so cost grows with
                         // the number of devices.
-                        var deviceValue = bll_data.GetModelListDate("", databaseName).Where(x =>
+                        var deviceValue = bll_data.GetModelListDate("", tableName).Where(x =>
                         {
                             if (x.DeviceId == aitem.DeviceId)
                             {

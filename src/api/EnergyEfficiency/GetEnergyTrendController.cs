@@ -148,7 +148,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 {
                     // Water and gas use one reading series with no per-device split. The same
                     // boundary-reading difference applies.
-                    List<water_data> sqlWhere = water_bll.GetModelList(" EntireTime>='" + start_time.ToString() + "' and EntireTime<='" + end_time.ToString() + "' ");
+                    List<water_data> waterList = water_bll.GetModelList(" EntireTime>='" + start_time.ToString() + "' and EntireTime<='" + end_time.ToString() + "' ");
                     for (int i = 0; i <= count; i++)
                     {
                         int month = start_time.AddMonths(i).Month;
@@ -161,8 +161,8 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
 
                         var plan = plan_list.Where(a => a.Month == month).FirstOrDefault();
 
-                        var modelList = sqlWhere.Where(a => a.EntireTime.Value == date_time).FirstOrDefault();
-                        var nextModelList = sqlWhere.Where(a => a.EntireTime.Value == next_time).FirstOrDefault();
+                        var modelList = waterList.Where(a => a.EntireTime.Value == date_time).FirstOrDefault();
+                        var nextModelList = waterList.Where(a => a.EntireTime.Value == next_time).FirstOrDefault();
 
                         // Unlike electricity, a month missing either reading, or holding a null
                         // value, is left out of the output entirely.
@@ -194,7 +194,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                 }
                 else if (type == "天然气")
                 {
-                    List<gas_data> sqlWhere = gas_bll.GetModelList(" EntireTime>='" + start_time.ToString() + "' and EntireTime<='" + end_time.ToString() + "' ");
+                    List<gas_data> gasList = gas_bll.GetModelList(" EntireTime>='" + start_time.ToString() + "' and EntireTime<='" + end_time.ToString() + "' ");
                     for (int i = 0; i <= count; i++)
                     {
                         int month = start_time.AddMonths(i).Month;
@@ -207,8 +207,8 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
 
                         var plan = plan_list.Where(a => a.Month == month).FirstOrDefault();
 
-                        var modelList = sqlWhere.Where(a => a.EntireTime.Value == date_time).FirstOrDefault();
-                        var nextModelList = sqlWhere.Where(a => a.EntireTime.Value == next_time).FirstOrDefault();
+                        var modelList = gasList.Where(a => a.EntireTime.Value == date_time).FirstOrDefault();
+                        var nextModelList = gasList.Where(a => a.EntireTime.Value == next_time).FirstOrDefault();
 
                         if (modelList != null && nextModelList != null)
                         {
