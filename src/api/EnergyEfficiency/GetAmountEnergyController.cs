@@ -16,7 +16,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
             {                                
                 entity.code = 200;
                 entity.msg = "成功";                             
-                entity.data = new amount_energy() { Energy = 840000, PowerSavingRate = (decimal)19 };
+                entity.data = new amount_energy() { Energy = 840000, PowerSavingRate = 19 };
 
             }
             catch (Exception ex)

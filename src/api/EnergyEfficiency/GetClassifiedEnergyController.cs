@@ -208,7 +208,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (water_modern_end_time.WaterYield.HasValue)
                             {
-                                decimal res = (decimal)water_modern_end_time.WaterYield.Value - (decimal)water_modern_start_time.WaterYield.Value;
+                                decimal res = water_modern_end_time.WaterYield.Value - water_modern_start_time.WaterYield.Value;
                                 ModernWater = res;
                             }
                         }
@@ -222,7 +222,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (water_upper_end_time.WaterYield.HasValue)
                             {
-                                decimal res = (decimal)water_upper_end_time.WaterYield.Value - (decimal)water_upper_start_time.WaterYield.Value;
+                                decimal res = water_upper_end_time.WaterYield.Value - water_upper_start_time.WaterYield.Value;
                                 UpperWater = res;
                             }
                         }
@@ -243,7 +243,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (gas_modern_end_time.GasConsumption.HasValue)
                             {
-                                decimal res = (decimal)gas_modern_end_time.GasConsumption.Value - (decimal)gas_modern_start_time.GasConsumption.Value;
+                                decimal res = gas_modern_end_time.GasConsumption.Value - gas_modern_start_time.GasConsumption.Value;
                                 ModernGas = res;
                             }
                         }
@@ -257,7 +257,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (gas_upper_end_time.GasConsumption.HasValue)
                             {
-                                decimal res = (decimal)gas_upper_end_time.GasConsumption.Value - (decimal)gas_upper_start_time.GasConsumption.Value;
+                                decimal res = gas_upper_end_time.GasConsumption.Value - gas_upper_start_time.GasConsumption.Value;
                                 UpperGas = res;
                             }
                         }
@@ -278,7 +278,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (electricity_modern_end_time.EH.HasValue)
                             {
-                                decimal res = (decimal)electricity_modern_end_time.EH.Value - (decimal)electricity_modern_start_time.EH.Value;
+                                decimal res = electricity_modern_end_time.EH.Value - electricity_modern_start_time.EH.Value;
                                 ModernElectricity += res;
                             }
                         }
@@ -292,7 +292,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (electricity_upper_end_time.EH.HasValue)
                             {
-                                decimal res = (decimal)electricity_upper_end_time.EH.Value - (decimal)electricity_upper_start_time.EH.Value;
+                                decimal res = electricity_upper_end_time.EH.Value - electricity_upper_start_time.EH.Value;
                                 UpperElectricity += res;
                             }
                         }

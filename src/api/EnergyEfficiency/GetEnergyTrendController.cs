@@ -124,7 +124,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                                 }
                                 else
                                 {
-                                    decimal eh = (decimal)nextModelList.EH.Value - (decimal)modelList.EH.Value;
+                                    decimal eh = nextModelList.EH.Value - modelList.EH.Value;
                                     valueNumber += eh;
                                 }
                             }
@@ -178,7 +178,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                             }
                             else
                             {
-                                decimal waterYield = (decimal)nextModelList.WaterYield.Value - (decimal)modelList.WaterYield.Value;
+                                decimal waterYield = nextModelList.WaterYield.Value - modelList.WaterYield.Value;
 
                                 var trend_model = new energy_trend();
                                 trend_model.Month = month + "月";
@@ -222,7 +222,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                             }
                             else
                             {
-                                decimal gasConsumption = (decimal)nextModelList.GasConsumption.Value - (decimal)modelList.GasConsumption.Value;
+                                decimal gasConsumption = nextModelList.GasConsumption.Value - modelList.GasConsumption.Value;
 
                                 var trend_model = new energy_trend();
                                 trend_model.Month = month + "月";

@@ -68,7 +68,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         }
                         else
                         {
-                            decimal eh = (decimal)nextModelList.EH.Value - (decimal)modelList.EH.Value;
+                            decimal eh = nextModelList.EH.Value - modelList.EH.Value;
 
                             // Tests run in order, so a name containing both "照明" and "空调" counts
                             // as lighting. Any name containing "梯" counts as a lift, and unmatched

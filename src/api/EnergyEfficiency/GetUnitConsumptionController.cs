@@ -55,7 +55,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         }
                         else
                         {
-                            decimal waterData = (decimal)nextModelList.WaterYield.Value - (decimal)modelList.WaterYield.Value;
+                            decimal waterData = nextModelList.WaterYield.Value - modelList.WaterYield.Value;
 
                             // Today's water is divided by 3300 and rounded to 2 places with
                             // Math.Round's default to-even rule. For example, 660 gives 0.2.
@@ -91,7 +91,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             // Gas feeds only the combined totals below; it is not returned on its
                             // own.
-                            decimal gasData = (decimal)nextModelList.GasConsumption.Value - (decimal)modelList.GasConsumption.Value;
+                            decimal gasData = nextModelList.GasConsumption.Value - modelList.GasConsumption.Value;
                             gasConsumption = gasData;
                         }
                     }
@@ -129,7 +129,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         }
                         else
                         {
-                            decimal eh = (decimal)nextModelList.EH.Value - (decimal)modelList.EH.Value;
+                            decimal eh = nextModelList.EH.Value - modelList.EH.Value;
 
                             sum_elect = sum_elect + eh;
                         }
