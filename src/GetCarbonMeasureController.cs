@@ -91,10 +91,9 @@ namespace MelbeVel.Controllers
                             {
                                 bll.CreateTable(YearNums);
                             }
-                            decimal qtotal = 0;
                             // The sums are nullable. If any EH is null, the total becomes null,
                             // and so does CarbonValue.
-                            decimal? qstotal = qtotal;
+                            decimal? qstotal = 0;
                             // Only rows whose EntireTime exactly equals the boundary time are
                             // summed, across all devices. If there are no rows, the sum is 0.
                             List<electricity_data> sum_list = bll.GetModelListDate("", Convert.ToDateTime(ztime).ToString("yyyyMM")).Where(x => x.EntireTime == Convert.ToDateTime(ztime)).ToList();
@@ -102,8 +101,7 @@ namespace MelbeVel.Controllers
                             {
                                 qstotal += item.EH;//总电量相加
                             }
-                            decimal total = 0;
-                            decimal? endtotal = total;
+                            decimal? endtotal = 0;
                             List<electricity_data> end_list = bll.GetModelListDate("", YearNums).Where(x => x.EntireTime == Convert.ToDateTime(stimes)).ToList();
                             foreach (var item in end_list)
                             {
@@ -148,15 +146,13 @@ namespace MelbeVel.Controllers
                             else
                             {
                                 ztime = current.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
-                                DateTime nums = Convert.ToDateTime(ztime);
-                                time = nums;//月底时间
+                                time = Convert.ToDateTime(ztime);//月底时间
                             }
 
                             string stime = current.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
-                            DateTime aa = Convert.ToDateTime(stime);
                             // The start point is the first of the month, read from that month's
                             // table.
-                            DateTime etime = aa;//上月月底时间
+                            DateTime etime = Convert.ToDateTime(stime);//上月月底时间
                             string YearNums = etime.ToString("yyyyMM");//前一个月份
                             bool istable2 = bll.IsExistsTable(dataBase, "electricity_data_" + YearNums);//前一个月是否存在表
                                                                                                         //不存在表---创建前一个月表
@@ -164,8 +160,7 @@ namespace MelbeVel.Controllers
                             {
                                 bll.CreateTable(YearNums);
                             }
-                            decimal qtotal = 0;
-                            decimal? qstotal = qtotal;
+                            decimal? qstotal = 0;
                             // Matching uses exact equality on EntireTime. For earlier months, time
                             // and etime are midnight values.
                             List<electricity_data> sum_list = bll.GetModelListDate("", time.ToString("yyyyMM")).Where(x => x.EntireTime == Convert.ToDateTime(time)).ToList();
@@ -173,8 +168,7 @@ namespace MelbeVel.Controllers
                             {
                                 qstotal += item.EH;//总电量相加
                             }
-                            decimal total = 0;
-                            decimal? endtotal = total;
+                            decimal? endtotal = 0;
                             List<electricity_data> end_list = bll.GetModelListDate("", YearNums).Where(x => x.EntireTime == Convert.ToDateTime(etime)).ToList();
                             foreach (var item in end_list)
                             {

@@ -38,24 +38,17 @@ namespace MelbeVel.Controllers.api
 
                     if (date == "日")
                     {
-                        // curren is read and later overwritten, but it has no effect on the hours
-                        // chosen.
-                        string curren = DateTime.Now.ToString("mm");
-                        int cur = 0;
                         for (int i = 0; i < 6; i++)
                         {
                             DataServer.api.air_conditionerData air_conditionerData = new DataServer.api.air_conditionerData();
                             // The label steps back whole hours from now, for example 14:00, 13:00
                             // and so on.
                             int num = i * 60;
-                            cur = Convert.ToInt32(curren);
 
                             string time = "";
                             air_conditionerData.time = DateTime.Now.AddMinutes(-num).ToString("HH:00");
 
                             time = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-
-                            curren = "31";
 
                             DateTime current = Convert.ToDateTime(time);
                             // With i as the offset, the window runs from current minus i hours up
@@ -64,10 +57,9 @@ namespace MelbeVel.Controllers.api
                             DateTime sdate = current.AddHours(-i);//该小时初始时间
                             DateTime edate = current.AddHours(-(i-1)); //该小时结束时间
 
-                            decimal total = 0;
                             // The sum is nullable, so a single null P makes the total null from
                             // then on.
-                            decimal? all_total = total;
+                            decimal? all_total = 0;
 
                             foreach (var item in all)
                             {
@@ -103,8 +95,7 @@ namespace MelbeVel.Controllers.api
                             string sdate = stime + " 00:00:00";//当天初始时间
                             string edate = etime + " 00:00:00"; //当天结束时间
 
-                            decimal total = 0;
-                            decimal? all_total = total;
+                            decimal? all_total = 0;
 
                             foreach (var item in all)
                             {
@@ -135,8 +126,7 @@ namespace MelbeVel.Controllers.api
                             string sdate = stime + "-01 00:00:00";//当月初始时间
                             string edate = etime + "-01 00:00:00"; //当月结束时间
 
-                            decimal total = 0;
-                            decimal? all_total = total;
+                            decimal? all_total = 0;
 
                             foreach (var item in all)
                             {

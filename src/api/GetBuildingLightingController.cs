@@ -85,10 +85,9 @@ namespace MelbeVel.Controllers.api
                 b1.BuildingName = "科技馆";
                 // If no lighting device matches this building, the loop never runs and
                 // BuildingValue keeps its default while the entry is still added.
-                decimal value = 0;
                 // Because the sum is nullable, a single null P makes it null, and it stays
                 // null for the rest of the loop.
-                decimal? dis = value;
+                decimal? dis = 0;
                 foreach (var item in caiji)
                 {
                     //根据日期
@@ -104,8 +103,7 @@ namespace MelbeVel.Controllers.api
 
                 building_lightingData b2 = new building_lightingData();
                 b2.BuildingName = "少年宫";
-                value = 0;
-                dis = value;
+                dis = 0;
                 foreach (var item in caiji2)
                 {
                     //根据日期
@@ -120,8 +118,7 @@ namespace MelbeVel.Controllers.api
 
                 building_lightingData b3 = new building_lightingData();
                 b3.BuildingName = "图书馆";
-                value = 0;
-                dis = value;
+                dis = 0;
                 foreach (var item in caiji3)
                 {
                     //根据日期

@@ -45,16 +45,12 @@ namespace MelbeVel.Controllers.api
                         #region  日数据
                         if (date == "日")
                         {
-                            string minute = DateTime.Now.ToString("mm");
-
-                            int min = 0;
                             // Always six slots, newest first. The list keeps this order in the
                             // JSON.
                             for (int i = 0; i < 6; i++)
                             {
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
                                 int index = i * 60;//每小时
-                                min = Convert.ToInt32(minute);
                                 string datetime = "";
                                 // The label is taken from now minus i hours, so its hour matches
                                 // the start of the window built below. Example: at 14:37 with i=2
@@ -64,7 +60,6 @@ namespace MelbeVel.Controllers.api
                                 // line up with whole hours instead of with the moment of the
                                 // request.
                                 datetime = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                                minute = "31";
                                 DateTime datetime1 = Convert.ToDateTime(datetime);
 
                                 // Each slot is a half-open window of one whole clock hour, counted
@@ -72,10 +67,9 @@ namespace MelbeVel.Controllers.api
                                 // covers 14:00 up to 15:00 and i=2 covers 12:00 up to 13:00.
                                 DateTime sdate = datetime1.AddHours(-i);
                                 DateTime edate = datetime1.AddHours(-i + 1);
-                                decimal total = 0;
                                 // The sum starts at zero rather than null so that a slot with no
                                 // readings reports 0.
-                                decimal? total_int = total;
+                                decimal? total = 0;
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
@@ -85,13 +79,13 @@ namespace MelbeVel.Controllers.api
                                         // Adding a null P to a decimal? gives null, and it stays
                                         // null for every later reading and device in this slot, so
                                         // one missing reading blanks the whole total.
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
                                     }
                                     // This sits inside the device loop, so after the last device
                                     // obj.P holds the running total over all devices for this
                                     // slot. If no device matched the floor name, obj.P is never
                                     // assigned here.
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -114,8 +108,7 @@ namespace MelbeVel.Controllers.api
                                 string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
                                 string edate = date1.AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
 
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
 
                                 foreach (var item in device_info_list)
                                 {
@@ -127,10 +120,10 @@ namespace MelbeVel.Controllers.api
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                     foreach (var data_item in data_list)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
 
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -153,8 +146,7 @@ namespace MelbeVel.Controllers.api
                                 string sdate = date1.ToString("yyyy-MM") + "-01 00:00:00";
                                 string edate = date1.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
 
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
 
                                 foreach (var item in device_info_list)
                                 {
@@ -163,10 +155,10 @@ namespace MelbeVel.Controllers.api
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();//年数据
                                     foreach (var data_item in data_list)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
 
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -188,33 +180,27 @@ namespace MelbeVel.Controllers.api
                         #region  日数据
                         if (date == "日")
                         {
-                            string minute = DateTime.Now.ToString("mm");
-
-                            int min = 0;
                             for (int i = 0; i < 6; i++)
                             {
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
                                 int index = i * 60;//每小时
-                                min = Convert.ToInt32(minute);
                                 string datetime = "";
                                 obj.time = DateTime.Now.AddMinutes(-index).ToString("HH:00"); //HH:00;
                                 datetime = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                                minute = "31";
                                 DateTime datetime1 = Convert.ToDateTime(datetime);
 
                                 DateTime sdate = datetime1.AddHours(-i);
                                 DateTime edate = datetime1.AddHours(-i + 1);
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
                                     List<electricity_data> data = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
                                     foreach (var data_item in data)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -234,8 +220,7 @@ namespace MelbeVel.Controllers.api
                                 string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
                                 string edate = date1.AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
 
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
 
                                 foreach (var item in device_info_list)
                                 {
@@ -244,10 +229,10 @@ namespace MelbeVel.Controllers.api
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                     foreach (var data_item in data_list)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
 
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -267,8 +252,7 @@ namespace MelbeVel.Controllers.api
                                 string sdate = date1.ToString("yyyy-MM") + "-01 00:00:00";
                                 string edate = date1.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
 
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
@@ -276,10 +260,10 @@ namespace MelbeVel.Controllers.api
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();//年数据
                                     foreach (var data_item in data_list)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
 
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -299,33 +283,27 @@ namespace MelbeVel.Controllers.api
                         #region  日数据
                         if (date == "日")
                         {
-                            string minute = DateTime.Now.ToString("mm");
-
-                            int min = 0;
                             for (int i = 0; i < 6; i++)
                             {
                                 DataServer.api.power_loadData obj = new DataServer.api.power_loadData();
                                 int index = i * 60;//每小时
-                                min = Convert.ToInt32(minute);
                                 string datetime = "";
                                 obj.time = DateTime.Now.AddMinutes(-index).ToString("HH:00"); //HH:00;
                                 datetime = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                                minute = "31";
                                 DateTime datetime1 = Convert.ToDateTime(datetime);
 
                                 DateTime sdate = datetime1.AddHours(-i);
                                 DateTime edate = datetime1.AddHours(-i + 1);
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
                                     List<electricity_data> data = bll.GetModelListDate("", sdate.ToString("yyyyMM")).Where(x => x.DeviceId == item.DeviceId && x.EntireTime >= sdate && x.EntireTime < edate).ToList();
                                     foreach (var data_item in data)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -345,8 +323,7 @@ namespace MelbeVel.Controllers.api
                                 string sdate = date1.ToString("yyyy-MM-dd") + " 00:00:00";
                                 string edate = date1.AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
 
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
 
                                 foreach (var item in device_info_list)
                                 {
@@ -355,10 +332,10 @@ namespace MelbeVel.Controllers.api
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();
                                     foreach (var data_item in data_list)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
 
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }
@@ -378,8 +355,7 @@ namespace MelbeVel.Controllers.api
                                 string sdate = date1.ToString("yyyy-MM") + "-01 00:00:00";
                                 string edate = date1.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
 
-                                decimal total = 0;
-                                decimal? total_int = total;
+                                decimal? total = 0;
                                 foreach (var item in device_info_list)
                                 {
                                     //数据格式是分钟数据
@@ -387,10 +363,10 @@ namespace MelbeVel.Controllers.api
                                     List<electricity_data> data_list = data.Where(x => x.EntireTime >= Convert.ToDateTime(sdate) && x.EntireTime < Convert.ToDateTime(edate)).ToList();//年数据
                                     foreach (var data_item in data_list)
                                     {
-                                        total_int = total_int + data_item.P;
+                                        total = total + data_item.P;
 
                                     }
-                                    obj.P = total_int;
+                                    obj.P = total;
                                 }
                                 list.Add(obj);
                             }

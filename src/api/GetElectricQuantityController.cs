@@ -43,7 +43,7 @@ namespace MelbeVel.Controllers.api
 
                     // Every bucket is worked out from this single moment, so all six buckets share
                     // the same clock reading.
-                    DateTime dt = DateTime.Now; ;
+                    DateTime dt = DateTime.Now;
 
                     if (date == "日")
                     {

@@ -43,7 +43,7 @@ namespace MelbeVel.Controllers.api
                     var list = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
 
                     // All six buckets are computed from this one moment.
-                    DateTime dt = DateTime.Now; ;
+                    DateTime dt = DateTime.Now;
 
                     if (date == "日")
                     {

@@ -81,9 +81,8 @@ namespace MelbeVel.Controllers.api
                             List<electricity_data> thislist = bll.GetModelListDate("",nowtime).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             equipment_monitoringData model = new equipment_monitoringData();
                             model.SerialNumber = num;
-                            decimal sum = 0;
                             // If there is no reading for this hour, the current value stays 0.
-                            decimal? nowEH = sum;
+                            decimal? nowEH = 0;
                             model.DeviceName = item.DeviceName;
                             foreach (electricity_data s in thislist)
                             {
@@ -94,8 +93,7 @@ namespace MelbeVel.Controllers.api
 
                             #region 昨天
                             List<electricity_data> thislists = bll.GetModelListDate("", nowtime1).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
-                            decimal suma = 0;
-                            decimal? yesterdayEH = suma;
+                            decimal? yesterdayEH = 0;
                             foreach (electricity_data s in thislists)
                             {
                                 yesterdayEH = s.EH;
@@ -148,8 +146,7 @@ namespace MelbeVel.Controllers.api
                             num++;
                             List<electricity_data> thislist = bll.GetModelListDate("",nowtime).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             equipment_monitoringData model = new equipment_monitoringData();
-                            decimal sum = 0;
-                            decimal? nowEH = sum;
+                            decimal? nowEH = 0;
 
                             foreach (electricity_data s in thislist)
                             {
@@ -159,8 +156,7 @@ namespace MelbeVel.Controllers.api
 
                             #region 昨天
                             List<electricity_data> thislists = bll.GetModelListDate("",nowtime1).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
-                            decimal suma = 0;
-                            decimal? yesterdayEH = suma;
+                            decimal? yesterdayEH = 0;
 
                             foreach (electricity_data s in thislists)
                             {
@@ -211,8 +207,7 @@ namespace MelbeVel.Controllers.api
                         {
                             List<electricity_data> thislist = bll.GetModelListDate("",nowtime).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(ztime)).ToList();
                             equipment_monitoringData model = new equipment_monitoringData();
-                            decimal sum = 0;
-                            decimal? nowEH = sum;
+                            decimal? nowEH = 0;
 
                             foreach (electricity_data s in thislist)
                             {
@@ -222,8 +217,7 @@ namespace MelbeVel.Controllers.api
 
                             #region 昨天time
                             List<electricity_data> thislists = bll.GetModelListDate("", nowtime1).Where(x => x.DeviceId == item.DeviceId && x.EntireTime == Convert.ToDateTime(stime)).ToList();
-                            decimal suma = 0;
-                            decimal? yesterdayEH = suma;
+                            decimal? yesterdayEH = 0;
                             foreach (electricity_data s in thislists)
                             {
                                 yesterdayEH = s.EH;

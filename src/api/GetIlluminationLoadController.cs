@@ -111,9 +111,8 @@ namespace MelbeVel.Controllers.api
                         DateTime edate1 = date_date1.AddDays(-1).AddHours(-i + 1);
                         // The sums start at 0 rather than null. If they started at null, adding a
                         // nullable P would keep them null.
-                        decimal P = 0;
-                        decimal? ToDay = P;
-                        decimal? YearDay = P;
+                        decimal? ToDay = 0;
+                        decimal? YearDay = 0;
                         // Totals build up across all devices. ToDay, YearDay and Tendency are
                         // rewritten after each device, so the last device's pass holds the full
                         // sum. With no lighting devices, these fields keep their defaults.
@@ -181,9 +180,8 @@ namespace MelbeVel.Controllers.api
                         string sdate1 = day_date.AddMonths(-1).ToString("yyyy-MM-dd") + " 00:00:00";
                         string edate1 = day_date.AddMonths(-1).AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
 
-                        decimal P = 0;
-                        decimal? ToDay = P;
-                        decimal? YearDay = P;
+                        decimal? ToDay = 0;
+                        decimal? YearDay = 0;
                         // Each day is read from its own month's table, and the same day last month
                         // from that month's table.
                         foreach (var item in Lighting)
@@ -246,9 +244,8 @@ namespace MelbeVel.Controllers.api
                         string date_month = day_date.ToString("yyyMM");
                         string date1 = day_date.AddYears(-1).ToString("yyyyMM");
 
-                        decimal P = 0;
-                        decimal? ToDay = P;
-                        decimal? YearDay = P;
+                        decimal? ToDay = 0;
+                        decimal? YearDay = 0;
 
                         foreach (var item in Lighting)
                         {

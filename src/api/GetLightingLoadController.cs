@@ -32,17 +32,12 @@ namespace MelbeVel.Controllers.api
                     if (date == "日")
                     {
 
-                        DateTime date_date0 = DateTime.Now;
-                        // mm and min are assigned but never feed into any time window.
-                        string mm = date_date0.ToString("mm");
-                        int min = 0;
                         for (int i = 0; i < 6; i++)
                         {
 
                             DataServer.api.lighting_loadData time_data = new DataServer.api.lighting_loadData();
                             //今天数据
                             int min1 = i * 60;
-                            min = Convert.ToInt32(mm);
 
                             string date_date = "";
                             time_data.time = DateTime.Now.AddMinutes(-min1).ToString("HH:00");
@@ -51,12 +46,10 @@ namespace MelbeVel.Controllers.api
                             // 09:20 the points cover 09:00–10:00, then 08:00–09:00, and so on back
                             // to 04:00–05:00.
                             date_date = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                            mm = "31";
                             DateTime date_date1 = Convert.ToDateTime(date_date);
                             DateTime sdate = date_date1.AddHours(-i);
                             DateTime edate = date_date1.AddHours(-i + 1);
-                            decimal P = 0;
-                            decimal? Ptime = P;
+                            decimal? Ptime = 0;
                             // Every device's rows go into the same Ptime. After the last device,
                             // time_data.P holds the total for the hour.
                             foreach (var item in Lighting)
@@ -94,8 +87,7 @@ namespace MelbeVel.Controllers.api
 
                             string sdate = day_date.ToString("yyyy-MM-dd") + " 00:00:00";
                             string edate = day_date.AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
-                            decimal P = 0;
-                            decimal? Ptime = P;
+                            decimal? Ptime = 0;
                             foreach (var item in Lighting)
                             {
                                 //本月数据
@@ -131,8 +123,7 @@ namespace MelbeVel.Controllers.api
                             DateTime day_date = DateTime.Now.AddMonths(-i);
                             string sdate = day_date.ToString("yyyy-MM") + "-01 00:00:00";
                             string edate = day_date.AddMonths(1).ToString("yyyy-MM") + "-01 00:00:00";
-                            decimal P = 0;
-                            decimal? Ptime = P;
+                            decimal? Ptime = 0;
                             foreach (var item in Lighting)
                             {
                                 //本月数据

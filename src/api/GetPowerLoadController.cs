@@ -46,10 +46,6 @@ namespace MelbeVel.Controllers.api
                     // months.
                     if (date == "日")
                     {
-                        // The minute value is read and overwritten but never used for the time
-                        // windows.
-                        string minute = DateTime.Now.ToString("mm");
-                        int minutes = 0;
                         //获取上六个小时的数据
                         for (int i = 0; i < 6; i++)
                         {
@@ -57,21 +53,18 @@ namespace MelbeVel.Controllers.api
                             // Bucket i is the hour starting i hours before the current whole hour;
                             // at 14:37, i = 0 is 14:00 to 15:00 and i = 5 is 09:00 to 10:00.
                             int num = (i) * 60;
-                            minutes = Convert.ToInt32(minute);
                             string hour = "";
                             //输入开始时间和结束时间
                             electricity.time = DateTime.Now.AddMinutes(-num).ToString("HH:00");
                             // Truncating to the whole hour before the AddHours steps keeps every
                             // window aligned on hour boundaries.
                             hour = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                            minute = "31";
                             //转换日期格式
                             DateTime date1 = Convert.ToDateTime(hour);
                             DateTime sdateTime = date1.AddHours(-i);
                             sdate = sdateTime.ToString();
                             edate = date1.AddHours(-i + 1).ToString();
-                            decimal num1 = 0;
-                            decimal? daynum = num1;
+                            decimal? daynum = 0;
                             // The month's data is reloaded for each cabinet in each bucket, so the
                             // query cost grows with cabinets times six.
                             foreach (var item in device_Infos)
@@ -102,8 +95,7 @@ namespace MelbeVel.Controllers.api
                             electricity.time = DateTime.Now.AddDays(-i).ToString("dd号");
                             sdate = DateTime.Now.AddDays(-i).ToString("yyyy-MM-dd") + " 00:00:00";
                             edate = DateTime.Now.AddDays(-i).AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00";
-                            decimal num1 = 0;
-                            decimal? daynum = num1;
+                            decimal? daynum = 0;
                             foreach (var item in device_Infos)
                             {
                                 //获取每个时间所有柜体的数据
@@ -130,8 +122,7 @@ namespace MelbeVel.Controllers.api
                             electricity.time = DateTime.Now.AddMonths(-i).ToString("MM月");
                             sdate = DateTime.Now.AddMonths(-i).ToString("yyyy-MM") + "-01" + " 00:00:00";
                             edate = DateTime.Now.AddMonths(-i).AddMonths(1).ToString("yyyy-MM") + "-01" + " 00:00:00";
-                            decimal num1 = 0;
-                            decimal? daynum = num1;
+                            decimal? daynum = 0;
                             foreach (var item in device_Infos)
                             {
                                 //获取每个时间所有柜体的数据

@@ -195,9 +195,8 @@ namespace MelbeVel.Controllers.api
                                     // Takes the first day of the month after month now−i at 00:00,
                                     // where month now−i ends, whatever its length.
                                     string jdate1 = nowtime.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
-                                    DateTime jdate2 = Convert.ToDateTime(jdate1);
                                     // Table tb is the month this reading belongs to.
-                                    jdate = jdate2;
+                                    jdate = Convert.ToDateTime(jdate1);
                                 }
                                 string tb = jdate.ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
@@ -208,8 +207,7 @@ namespace MelbeVel.Controllers.api
                                 // The first of month now−i at 00:00 is the start reading for this
                                 // slot and is the same instant as the end reading of slot i+1.
                                 string sdate2 = nowtime.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
-                                DateTime sdate1 = Convert.ToDateTime(sdate2);
-                                DateTime sdate = sdate1;
+                                DateTime sdate = Convert.ToDateTime(sdate2);
                                 // Usually a different month table from tb, so it has its own
                                 // existence check.
                                 string tb1 = sdate.ToString("yyyyMM");
@@ -366,8 +364,7 @@ namespace MelbeVel.Controllers.api
                                 else
                                 {
                                     string jdate1 = nowtime.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
-                                    DateTime jdate2 = Convert.ToDateTime(jdate1);
-                                    jdate = jdate2;
+                                    jdate = Convert.ToDateTime(jdate1);
                                 }
                                 string tb = jdate.ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
@@ -376,8 +373,7 @@ namespace MelbeVel.Controllers.api
                                     bll.CreateTable(tb);
                                 }
                                 string sdate2 = nowtime.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
-                                DateTime sdate1 = Convert.ToDateTime(sdate2);
-                                DateTime sdate = sdate1;
+                                DateTime sdate = Convert.ToDateTime(sdate2);
                                 string tb1 = sdate.ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)
@@ -522,8 +518,7 @@ namespace MelbeVel.Controllers.api
                                 else
                                 {
                                     string jdate1 = nowtime.AddMonths(-i + 1).ToString("yyyy-MM-01 00:00:00");
-                                    DateTime jdate2 = Convert.ToDateTime(jdate1);
-                                    jdate = jdate2;
+                                    jdate = Convert.ToDateTime(jdate1);
                                 }
                                 string tb = jdate.ToString("yyyyMM");
                                 bool obj = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb);
@@ -532,8 +527,7 @@ namespace MelbeVel.Controllers.api
                                     bll.CreateTable(tb);
                                 }
                                 string sdate2 = nowtime.AddMonths(-i).ToString("yyyy-MM-01 00:00:00");
-                                DateTime sdate1 = Convert.ToDateTime(sdate2);
-                                DateTime sdate = sdate1;
+                                DateTime sdate = Convert.ToDateTime(sdate2);
                                 string tb1 = sdate.ToString("yyyyMM");
                                 bool obj1 = bll.IsExistsTable(MySQLDataBase, "electricity_data_" + tb1);
                                 if (!obj1)

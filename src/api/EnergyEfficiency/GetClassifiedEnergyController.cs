@@ -208,8 +208,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (water_modern_end_time.WaterYield.HasValue)
                             {
-                                decimal res = water_modern_end_time.WaterYield.Value - water_modern_start_time.WaterYield.Value;
-                                ModernWater = res;
+                                ModernWater = water_modern_end_time.WaterYield.Value - water_modern_start_time.WaterYield.Value;
                             }
                         }
                     }
@@ -222,8 +221,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (water_upper_end_time.WaterYield.HasValue)
                             {
-                                decimal res = water_upper_end_time.WaterYield.Value - water_upper_start_time.WaterYield.Value;
-                                UpperWater = res;
+                                UpperWater = water_upper_end_time.WaterYield.Value - water_upper_start_time.WaterYield.Value;
                             }
                         }
                     }
@@ -243,8 +241,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (gas_modern_end_time.GasConsumption.HasValue)
                             {
-                                decimal res = gas_modern_end_time.GasConsumption.Value - gas_modern_start_time.GasConsumption.Value;
-                                ModernGas = res;
+                                ModernGas = gas_modern_end_time.GasConsumption.Value - gas_modern_start_time.GasConsumption.Value;
                             }
                         }
                     }
@@ -257,8 +254,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (gas_upper_end_time.GasConsumption.HasValue)
                             {
-                                decimal res = gas_upper_end_time.GasConsumption.Value - gas_upper_start_time.GasConsumption.Value;
-                                UpperGas = res;
+                                UpperGas = gas_upper_end_time.GasConsumption.Value - gas_upper_start_time.GasConsumption.Value;
                             }
                         }
                     }
@@ -278,8 +274,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (electricity_modern_end_time.EH.HasValue)
                             {
-                                decimal res = electricity_modern_end_time.EH.Value - electricity_modern_start_time.EH.Value;
-                                ModernElectricity += res;
+                                ModernElectricity += electricity_modern_end_time.EH.Value - electricity_modern_start_time.EH.Value;
                             }
                         }
                     }
@@ -292,8 +287,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (electricity_upper_end_time.EH.HasValue)
                             {
-                                decimal res = electricity_upper_end_time.EH.Value - electricity_upper_start_time.EH.Value;
-                                UpperElectricity += res;
+                                UpperElectricity += electricity_upper_end_time.EH.Value - electricity_upper_start_time.EH.Value;
                             }
                         }
                     }

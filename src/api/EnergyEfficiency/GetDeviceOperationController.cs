@@ -69,8 +69,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         device = bll_info.GetModelList("").Where(x => x.DeviceName.Contains("风机")).ToList();
                     }
 
-                    int devicesAll = 0;
-                    devicesAll = device.Count;
+                    int devicesAll = device.Count;
                     int devicesAllTrue = 0;
                     foreach (var aitem in device)
                     {

@@ -73,8 +73,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (thisHour_end_model.WaterYield.HasValue)
                             {
-                                var thisHour_gas = thisHour_end_model.WaterYield.Value - thisHour_start_model.WaterYield.Value;
-                                thisHour_value = thisHour_gas;
+                                thisHour_value = thisHour_end_model.WaterYield.Value - thisHour_start_model.WaterYield.Value;
                             }
                         }
                     }
@@ -98,8 +97,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (thisHour_end_model.GasConsumption.HasValue)
                             {
-                                var thisHour_gas = thisHour_end_model.GasConsumption.Value - thisHour_start_model.GasConsumption.Value;
-                                thisHour_value = thisHour_gas;
+                                thisHour_value = thisHour_end_model.GasConsumption.Value - thisHour_start_model.GasConsumption.Value;
                             }
                         }
                     }
@@ -165,8 +163,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                             {
                                 if (thisHour_end_model.EH.HasValue)
                                 {
-                                    var thisHour_electricity = thisHour_end_model.EH.Value - thisHour_start_model.EH.Value;
-                                    thisHour_electricity_new += thisHour_electricity;
+                                    thisHour_electricity_new += thisHour_end_model.EH.Value - thisHour_start_model.EH.Value;
                                 }
                             }
                         }

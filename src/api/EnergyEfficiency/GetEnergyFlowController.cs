@@ -101,8 +101,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             if (end_model.GasConsumption.HasValue)
                             {
-                                var sold_value = (end_model.GasConsumption.Value - start_model.GasConsumption.Value);
-                                gas_sales = sold_value;
+                                gas_sales = end_model.GasConsumption.Value - start_model.GasConsumption.Value;
                             }
                         }
                     }

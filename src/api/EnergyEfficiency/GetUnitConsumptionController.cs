@@ -91,8 +91,7 @@ namespace MelbeVel.Controllers.api.EnergyEfficiency
                         {
                             // Gas feeds only the combined totals below; it is not returned on its
                             // own.
-                            decimal gasData = nextModelList.GasConsumption.Value - modelList.GasConsumption.Value;
-                            gasConsumption = gasData;
+                            gasConsumption = nextModelList.GasConsumption.Value - modelList.GasConsumption.Value;
                         }
                     }
                 }
