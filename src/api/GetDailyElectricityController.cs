@@ -50,8 +50,8 @@ namespace MelbeVel.Controllers.api
                 // This matches only the row stamped exactly at the start of the current hour,
                 // because the comparisons below use equality, not a range.
                 string date = DateTime.Now.ToString("yyyy-MM-dd HH:00:00");
-                string dates = DateTime.Now.ToString("yyyy-MM-dd 00:00:00") + "";
-                string datez = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd 00:00:00") + "";
+                string dates = DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
+                string datez = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd 00:00:00");
                 var allList = bll_info.GetModelList("").Where(x => x.FloorName == "科技馆负一层地源热泵").ToList();
                 // The totals start at 0 rather than null. Any null EH makes the total null, and it
                 // stays null for the rest of the sum.
